@@ -1,0 +1,53 @@
+using System;
+using System.Threading;
+using System.Threading.Tasks;
+using SOLMEREX.Helpers;
+
+namespace SOLMEREX.Helpers
+{
+    public class BackgroundTask
+    {
+        public TimeSpan SessionDuration { get; set; }
+        public bool IsRunning { get; private set; }
+        public static BackgroundTask Instance { get; } = new BackgroundTask();
+
+        private CancellationTokenSource cancellation = new CancellationTokenSource();
+
+        public async void Start()
+        {
+            IsRunning = true;
+
+            await Task.Run(async () =>
+            {
+
+                while (IsRunning)
+                {
+                    try
+                    {
+                        DateTime start = DateTime.Now;
+
+                        Sync sync = new Sync();
+                        sync.tls();
+                        Console.WriteLine("Synchronized");
+
+                        DateTime end = DateTime.Now;
+                        TimeSpan syncDuration = end - start;
+
+                        TimeSpan delay = (cancellation.IsCancellationRequested ? TimeSpan.Zero : SessionDuration) - syncDuration;
+                        if (delay < TimeSpan.Zero)
+                            delay = TimeSpan.Zero;
+
+                        await Task.Delay(delay, cancellation.Token);
+                    }
+                    catch (TaskCanceledException)
+                    {
+                        IsRunning = false;
+                    }
+                }
+
+                await Task.Delay(2500);
+            });
+
+        }
+    }
+}

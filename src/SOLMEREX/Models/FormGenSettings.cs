@@ -1,0 +1,7 @@
+namespace SOLMEREX.Models
+{
+    public class FormGenSettings
+    {
+        public FormGenSettings() { }
+    }
+}

@@ -1,0 +1,7 @@
+namespace SOLMEREX.Interface
+{
+    public interface IAndroidMethods
+    {
+        void CloseApp();
+    }
+}

@@ -1,0 +1,10 @@
+namespace SOLMEREX.Interface
+{
+    public interface IAppUpdate
+    {
+        bool UpdateCapable { get; }
+        string GetPackageName();
+        int GetPackageVersion();
+        void DoUpdate(byte[] abytApk);
+    }
+}

@@ -1,0 +1,7 @@
+namespace SOLMEREX.Interface
+{
+	internal interface IBarcodeListener
+		{
+		void BarcodeScanned (string strBarcode, string strSymbologyName);
+		}
+}

@@ -1,0 +1,7 @@
+namespace SOLMEREX.Interface
+{
+	public interface IWindowsMethods
+	{
+		void CloseApp();
+	}
+}

@@ -1,0 +1,18 @@
+using FreshMvvm;
+using SOLMEREX.Controls;
+using SOLMEREX.PageModels.Settings;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace SOLMEREX.Views.Settings
+{
+	[XamlCompilation(XamlCompilationOptions.Compile)]
+	public partial class DownloadDataPage : BaseInitialPage
+	{
+		public DownloadDataPage()
+		{
+			InitializeComponent();
+		}
+		public DownloadDataPageModel ViewModel { get { return (DownloadDataPageModel)BindingContext; } }
+	}
+}
