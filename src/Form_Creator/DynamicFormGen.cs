@@ -1,6 +1,3 @@
-using Valtatia.Xamarin.FileInterfaces;
-using SOLMEREX.Interviewing;
-using SOLMEREX.Model;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

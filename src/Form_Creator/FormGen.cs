@@ -134,7 +134,7 @@ namespace SOLMEREX.Form_Creator
                 AutoCompleteSelectMode = msmSelectMode;
             }
 
-            public FormGeneratorAttribute(ComponentTypeEnum ctType, string strLabel, int intOrder, bool blnRequired, bool blnEnabled, int intVariableLength )
+            public FormGeneratorAttribute(ComponentTypeEnum ctType, string strLabel, int intOrder, bool blnRequired, bool blnEnabled, int intVariableLength = 0 )
             {
                 Type = ctType;
                 LabelContent = strLabel;
@@ -152,6 +152,19 @@ namespace SOLMEREX.Form_Creator
                 Order = intOrder;
                 Required = blnRequired;
             }
+
+            public FormGeneratorAttribute(ComponentTypeEnum ctType, string strLabel, int intOrder, bool required = false, string defaultValue = "", string[] options = null, string[] components = null)
+            {
+                Type = ctType;
+                LabelContent = strLabel;
+                Order = intOrder;
+                Required = required;
+                DefaultValue = defaultValue;
+                RadioButtonLabels = (options ?? components ?? new string[0]).ToList();
+            }
+
+            public string DefaultValue { get; set; } = "";
+            public double StepValue { get; set; } = 1;
 
             public FormGeneratorAttribute(ComponentTypeEnum ctType, string strLabel, int intOrder, bool blnRequired, string strPlaceholder)
             {
@@ -176,6 +189,17 @@ namespace SOLMEREX.Form_Creator
             public bool Visible { get; set; } = true;
 
             public ListGeneratorAttribute() { }
+
+            public ListGeneratorAttribute(string strHeader, ListItemTypeEnum litType = ListItemTypeEnum.Label, bool isCritial = false, bool falseifEmpty = true)
+            {
+                Header = strHeader;
+                Type = litType;
+                IsCritical = isCritial;
+                FalseIfEmpty = falseifEmpty;
+            }
+
+            public bool IsCritical { get; set; }
+            public bool FalseIfEmpty { get; set; } = true;
 
             public ListGeneratorAttribute(string strHeader, ListItemTypeEnum litType, bool blnVisible)
             {

@@ -76,6 +76,19 @@ namespace Xamarin.Forms
         public TextAlignment VerticalTextAlignment { get { return (TextAlignment)GetValue(VerticalTextAlignmentProperty); } set { SetValue(VerticalTextAlignmentProperty, value); } }
         public LineBreakMode LineBreakMode { get { return (LineBreakMode)GetValue(LineBreakModeProperty); } set { SetValue(LineBreakModeProperty, value); } }
         public Font Font { get { return Font.SystemFontOfSize(FontSize); } set { FontSize = value.FontSize; } }
+        public FormattedString FormattedText { get; set; }
+    }
+
+    public class Span : BindableObject
+    {
+        public string Text { get; set; }
+    }
+
+    public class FormattedString
+    {
+        public IList<Span> Spans { get; } = new List<Span>();
+        public static implicit operator FormattedString(string text) { FormattedString fsText = new FormattedString(); fsText.Spans.Add(new Span { Text = text }); return fsText; }
+        public override string ToString() { return string.Concat(System.Linq.Enumerable.Select(Spans, s => s.Text)); }
     }
 
     public class Button : View
@@ -287,6 +300,12 @@ namespace Xamarin.Forms
         public static ImageSource FromFile(string file) { return new FileImageSource { File = file }; }
         public static ImageSource FromStream(Func<Stream> stream) { return new StreamImageSource { Stream = stream }; }
         public static implicit operator ImageSource(string source) { return FromFile(source); }
+        public static implicit operator ImageSource(Uri uri) { return new UriImageSource { Uri = uri }; }
+    }
+
+    public sealed class UriImageSource : ImageSource
+    {
+        public Uri Uri { get; set; }
     }
 
     public sealed class FileImageSource : ImageSource

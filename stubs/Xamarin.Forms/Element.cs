@@ -158,6 +158,8 @@ namespace Xamarin.Forms
         public static readonly BindableProperty MinimumHeightRequestProperty = BindableProperty.Create("MinimumHeightRequest", typeof(double), typeof(VisualElement), -1d);
         public static readonly BindableProperty MinimumWidthRequestProperty = BindableProperty.Create("MinimumWidthRequest", typeof(double), typeof(VisualElement), -1d);
         public static readonly BindableProperty InputTransparentProperty = BindableProperty.Create("InputTransparent", typeof(bool), typeof(VisualElement), false);
+        public static readonly BindableProperty TabIndexProperty = BindableProperty.Create("TabIndex", typeof(int), typeof(VisualElement), 0);
+        public static readonly BindableProperty IsTabStopProperty = BindableProperty.Create("IsTabStop", typeof(bool), typeof(VisualElement), true);
         public static readonly BindableProperty StyleProperty = BindableProperty.Create("Style", typeof(Style), typeof(VisualElement), null,
             propertyChanged: (b, o, n) => ((Style)n)?.ApplyTo(b));
 
@@ -172,6 +174,8 @@ namespace Xamarin.Forms
         public double MinimumHeightRequest { get { return (double)GetValue(MinimumHeightRequestProperty); } set { SetValue(MinimumHeightRequestProperty, value); } }
         public double MinimumWidthRequest { get { return (double)GetValue(MinimumWidthRequestProperty); } set { SetValue(MinimumWidthRequestProperty, value); } }
         public bool InputTransparent { get { return (bool)GetValue(InputTransparentProperty); } set { SetValue(InputTransparentProperty, value); } }
+        public int TabIndex { get { return (int)GetValue(TabIndexProperty); } set { SetValue(TabIndexProperty, value); } }
+        public bool IsTabStop { get { return (bool)GetValue(IsTabStopProperty); } set { SetValue(IsTabStopProperty, value); } }
         public Style Style { get { return (Style)GetValue(StyleProperty); } set { SetValue(StyleProperty, value); } }
         public double Width { get { return -1; } }
         public double Height { get { return -1; } }
@@ -260,7 +264,9 @@ namespace Xamarin.Forms
     {
         private readonly ElementCollection<T> m_ecChildren;
 
-        protected Layout() { m_ecChildren = new ElementCollection<T>(this); }
+        protected Layout() { m_ecChildren = CreateChildren(); }
+
+        internal virtual ElementCollection<T> CreateChildren() { return new ElementCollection<T>(this); }
 
         public IList<T> Children { get { return m_ecChildren; } }
 
@@ -294,8 +300,34 @@ namespace Xamarin.Forms
     public sealed class RowDefinitionCollection : List<RowDefinition> { }
     public sealed class ColumnDefinitionCollection : List<ColumnDefinition> { }
 
+    public interface IGridList<T> : IList<T> where T : View
+    {
+        void Add(View view, int left, int top);
+        void Add(View view, int left, int right, int top, int bottom);
+    }
+
     public class Grid : Layout<View>
     {
+        private sealed class GridChildren : ElementCollection<View>, IGridList<View>
+        {
+            public GridChildren(Grid gOwner) : base(gOwner) { }
+
+            public void Add(View view, int left, int top) { Add(view, left, left + 1, top, top + 1); }
+
+            public void Add(View view, int left, int right, int top, int bottom)
+            {
+                SetColumn(view, left);
+                SetColumnSpan(view, right - left);
+                SetRow(view, top);
+                SetRowSpan(view, bottom - top);
+                Add(view);
+            }
+        }
+
+        internal override ElementCollection<View> CreateChildren() { return new GridChildren(this); }
+
+        public new IGridList<View> Children { get { return (IGridList<View>)base.Children; } }
+
         public static readonly BindableProperty RowProperty = BindableProperty.CreateAttached("Row", typeof(int), typeof(Grid), 0);
         public static readonly BindableProperty ColumnProperty = BindableProperty.CreateAttached("Column", typeof(int), typeof(Grid), 0);
         public static readonly BindableProperty RowSpanProperty = BindableProperty.CreateAttached("RowSpan", typeof(int), typeof(Grid), 1);

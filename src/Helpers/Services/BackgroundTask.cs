@@ -10,6 +10,8 @@ namespace SOLMEREX.Helpers
         public TimeSpan SessionDuration { get; set; }
         public bool IsRunning { get; private set; }
         public static BackgroundTask Instance { get; } = new BackgroundTask();
+        public bool SessionActive { get; set; }
+        public static event EventHandler Event;
 
         private CancellationTokenSource cancellation = new CancellationTokenSource();
 
@@ -26,8 +28,7 @@ namespace SOLMEREX.Helpers
                     {
                         DateTime start = DateTime.Now;
 
-                        Sync sync = new Sync();
-                        sync.tls();
+                        Event?.Invoke(this, EventArgs.Empty);
                         Console.WriteLine("Synchronized");
 
                         DateTime end = DateTime.Now;
@@ -48,6 +49,20 @@ namespace SOLMEREX.Helpers
                 await Task.Delay(2500);
             });
 
+        }
+
+        public void StartTask()
+        {
+            if (IsRunning)
+                return;
+            cancellation = new CancellationTokenSource();
+            Start();
+        }
+
+        public void EndTask()
+        {
+            IsRunning = false;
+            cancellation.Cancel();
         }
     }
 }

@@ -3,7 +3,7 @@ using System.Threading.Tasks;
 using FreshMvvm;
 using Xamarin.Forms;
 using Xamarin.Essentials;
-using SOLMEREX.Form_Creator.DynamicFormGen;
+using static SOLMEREX.Form_Creator.DynamicFormGen;
 using SOLMEREX.Form_Creator;
 using SOLMEREX.Models.Lists;
 using SOLMEREX.Helpers;
@@ -13,7 +13,6 @@ using SOLMEREX.Interface;
 using SOLMEREX.Views.Forms;
 using SOLMEREX.Views.Settings;
 using Existco.AndroidUpdate;
-using SOLMEREX.Helpers.LicensingData;
 using System.Data.SqlClient;
 using SQLite;
 using SOLMEREX.Models;
@@ -624,10 +623,10 @@ namespace SOLMEREX.Views
                     }
 
                     if (dtInsertResultHeaders.Rows.Count > 0)
-                        SQLServer.BulkInsert(scConnection, typeof(FormGenResultHeader).Name, nameof(FormGenResultHeader.ResultHeaderID), dtInsertResultHeaders, identity: true);
+                        SQLServer.BulkInsert(scConnection, typeof(FormGenResultHeader).Name, nameof(FormGenResultHeader.ResultHeaderID), dtInsertResultHeaders, isIdentity: true);
 
                     if (dtUpdateResultHeaders.Rows.Count > 0)
-                        SQLServer.BulkUpdate(scConnection, typeof(FormGenResultHeader).Name, nameof(FormGenResultHeader.ResultHeaderID), dtUpdateResultHeaders, identity: false);
+                        SQLServer.BulkUpdate(scConnection, typeof(FormGenResultHeader).Name, nameof(FormGenResultHeader.ResultHeaderID), dtUpdateResultHeaders, isIdentity: false);
 
                     if(lstDeleteIDs.Count > 0)
                         SQLServer.BulkDelete(scConnection, typeof(FormGenResultHeader).Name, nameof(FormGenResultHeader.ResultHeaderID), lstDeleteIDs);
@@ -688,10 +687,10 @@ namespace SOLMEREX.Views
                     }
 
                     if (dtInsertResults.Rows.Count > 0)
-                        SQLServer.BulkInsert(scConnection, typeof(FormGenResult).Name, nameof(FormGenResult.ResultID), dtInsertResults, identity: true);
+                        SQLServer.BulkInsert(scConnection, typeof(FormGenResult).Name, nameof(FormGenResult.ResultID), dtInsertResults, isIdentity: true);
 
                     if (dtUpdateResults.Rows.Count > 0)
-                        SQLServer.BulkUpdate(scConnection, typeof(FormGenResult).Name, nameof(FormGenResult.ResultID), dtUpdateResults, identity: false);
+                        SQLServer.BulkUpdate(scConnection, typeof(FormGenResult).Name, nameof(FormGenResult.ResultID), dtUpdateResults, isIdentity: false);
 
                     if (lstDeleteIDs.Count > 0)
                         SQLServer.BulkDelete(scConnection, typeof(FormGenResult).Name, nameof(FormGenResult.ResultID), lstDeleteIDs);
@@ -752,7 +751,7 @@ namespace SOLMEREX.Views
                     }
 
                     if (dtInsertResultFiles.Rows.Count > 0)
-                        SQLServer.BulkInsert(scConnection, typeof(FormGenResultFiles).Name, nameof(FormGenResultFiles.ResultFileID), dtInsertResultFiles, identity: true);
+                        SQLServer.BulkInsert(scConnection, typeof(FormGenResultFiles).Name, nameof(FormGenResultFiles.ResultFileID), dtInsertResultFiles, isIdentity: true);
 
                     if (lstDeleteIDs.Count > 0)
                         SQLServer.BulkDelete(scConnection, typeof(FormGenResultFiles).Name, nameof(FormGenResultFiles.ResultFileID), lstDeleteIDs);

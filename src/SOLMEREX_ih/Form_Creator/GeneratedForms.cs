@@ -6,7 +6,7 @@ using System.IO;
 using SOLMEREX.Models;
 using Xamarin.Forms;
 using Xamarin.Essentials;
-using DynamicFormGen;
+using static SOLMEREX.Form_Creator.DynamicFormGen;
 using SQLite;
 using Syncfusion.SfNavigationDrawer.XForms;
 using Syncfusion.XForms.TabView;

@@ -1,4 +1,3 @@
-using SOLMEREX.Core;
 using SOLMEREX.Extensions;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

@@ -1,6 +1,5 @@
 using FreshMvvm;
 using SOLMEREX.Controls;
-using SOLMEREX.PageModels.Settings;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

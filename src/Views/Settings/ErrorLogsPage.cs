@@ -5,7 +5,7 @@ using System.Threading.Tasks;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
-using SOLMEREX.Form_Creator.DynamicFormGen;
+using static SOLMEREX.Form_Creator.DynamicFormGen;
 
 using SOLMEREX.Models;
 using SOLMEREX.Views;

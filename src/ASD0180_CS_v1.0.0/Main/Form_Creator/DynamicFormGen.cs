@@ -7,17 +7,14 @@ using System.ComponentModel;
 using Xamarin.Forms;
 using Syncfusion.SfAutoComplete.XForms;
 using Syncfusion.SfDataGrid.XForms;
-using Syncfusion.SfListView.XForms;
 using Syncfusion.XForms.Buttons;
 using Xamarin.Essentials;
 using SignaturePad.Forms;
 using System.Runtime.CompilerServices;
 using FreshMvvm;
-using static SOLMEREX.ResoucesNote;
 using SOLMEREX;
 using System.Data.SqlClient;
 using SQLite;
-using SOLMEREX.Configuration;
 using Label = Xamarin.Forms.Label;
 
 namespace SOLMEREX.Form_Creator

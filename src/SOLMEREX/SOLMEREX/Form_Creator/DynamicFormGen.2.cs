@@ -244,7 +244,7 @@ namespace SOLMEREX.Form_Creator
         }
 
         // Triggers when list item row is tapped
-        private void ListView_ItemTapped(object sender, ItemTappedEventArgs e)
+        private void ListView_ItemTapped(object sender, Syncfusion.ListView.XForms.ItemTappedEventArgs e)
         {
             try
             {

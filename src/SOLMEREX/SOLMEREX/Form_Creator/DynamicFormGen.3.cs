@@ -27,7 +27,6 @@ using System.Net.Http;
 using System.Linq.Expressions;
 using System.Reflection;
 using SOLMEREX.Helpers;
-using SOLMEREX.Pages;
 using Syncfusion.XForms.Border;
 using Syncfusion.SfNavigationDrawer.XForms;
 

@@ -1,5 +1,5 @@
 using System;
-using SOLMEREX.Form_Creator.FormGen;
+using static SOLMEREX.Form_Creator.FormGen;
 using SQLite;
 
 namespace SOLMEREX.Models

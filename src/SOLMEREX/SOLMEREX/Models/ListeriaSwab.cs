@@ -1,5 +1,5 @@
 using System;
-using SOLMEREX.Form_Creator.FormGen;
+using static SOLMEREX.Form_Creator.FormGen;
 using SQLite;
 
 namespace SOLMEREX.Models
@@ -43,7 +43,7 @@ namespace SOLMEREX.Models
         /// <value>The result.</value>
 
         [ListGenerator("Result", ListItemTypeEnum.Label, true)]
-        [FormGenerator(ComponentTypeEnum.RadioGroup, "Result", 2, options: "Not Detected", "Detected")]
+        [FormGenerator(ComponentTypeEnum.RadioGroup, "Result", 2, options: new string[] { "Not Detected", "Detected" })]
         public string Result { get; set; }
 
         /// <summary>

@@ -1,5 +1,5 @@
 using System;
-using SOLMEREX.Form_Creator.FormGen;
+using static SOLMEREX.Form_Creator.FormGen;
 using SQLite;
 
 namespace SOLMEREX.Models
@@ -81,7 +81,7 @@ namespace SOLMEREX.Models
         /// </summary>
         /// <value>One of "IN USE", "SOLD", "DISPOSED" or "STORAGE".</value>
         [ListGenerator("SOLD/ returned", ListItemTypeEnum.Label, falseifEmpty: false)]
-        [FormGenerator(ComponentTypeEnum.RadioGroup, "SOLD/ returned", 15, required: false, options: "IN USE", "SOLD", "DISPOSED", "STORAGE")]
+        [FormGenerator(ComponentTypeEnum.RadioGroup, "SOLD/ returned", 15, required: false, options: new string[] { "IN USE", "SOLD", "DISPOSED", "STORAGE" })]
         public string SoldReturned { get; set; } = string.Empty;
     }
 }

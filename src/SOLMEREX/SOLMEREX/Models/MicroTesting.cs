@@ -1,5 +1,5 @@
 using System;
-using SOLMEREX.Form_Creator.FormGen;
+using static SOLMEREX.Form_Creator.FormGen;
 using SQLite;
 
 namespace SOLMEREX.Models
@@ -53,7 +53,7 @@ namespace SOLMEREX.Models
         /// <value>The value for e. coli.</value>
 
         [ListGenerator("E. coli", ListItemTypeEnum.Label, true)]
-        [FormGenerator(ComponentTypeEnum.RadioGroup, "E. coli", 3, options: "<3", "NOT ACCEPTABLE")]
+        [FormGenerator(ComponentTypeEnum.RadioGroup, "E. coli", 3, options: new string[] { "<3", "NOT ACCEPTABLE" })]
         public string EColi { get; set; }
 
         /// <summary>
@@ -62,7 +62,7 @@ namespace SOLMEREX.Models
         /// <value>The salmonella.</value>
 
         [ListGenerator("Salmonella", ListItemTypeEnum.Label, true)]
-        [FormGenerator(ComponentTypeEnum.RadioGroup, "Salmonella", 4, options: "NOT DETECTED", "DETECTED")]
+        [FormGenerator(ComponentTypeEnum.RadioGroup, "Salmonella", 4, options: new string[] { "NOT DETECTED", "DETECTED" })]
         public string Salmonella { get; set; }
 
         /// <summary>
@@ -71,7 +71,7 @@ namespace SOLMEREX.Models
         /// <value>The Staphylococci.</value>
 
         [ListGenerator("Staphylococci Coagulase Positive", ListItemTypeEnum.Label, true)]
-        [FormGenerator(ComponentTypeEnum.RadioGroup, "Staphylococci Coagulase Positive", 5, options: "<100", "NOT ACCEPTABLE")]
+        [FormGenerator(ComponentTypeEnum.RadioGroup, "Staphylococci Coagulase Positive", 5, options: new string[] { "<100", "NOT ACCEPTABLE" })]
         public string Staphylococci { get; set; }
 
         /// <summary>
@@ -80,7 +80,7 @@ namespace SOLMEREX.Models
         /// <value>The listeria mono.</value>
 
         [ListGenerator("Listeria Mono", ListItemTypeEnum.Label, true)]
-        [FormGenerator(ComponentTypeEnum.RadioGroup, "Listeria Mono", 6, options:"NOT DETECTED", "DETECTED")]
+        [FormGenerator(ComponentTypeEnum.RadioGroup, "Listeria Mono", 6, options: new string[] { "NOT DETECTED", "DETECTED" })]
         public string ListeriaMono { get; set; }
 
         /// <summary>
@@ -89,7 +89,7 @@ namespace SOLMEREX.Models
         /// <value>The Clostridium perfringens.</value>
 
         [ListGenerator("Clostridium perfringens", ListItemTypeEnum.Label, true)]
-        [FormGenerator(ComponentTypeEnum.RadioGroup, "Clostridium perfringens", 7, options: "<100", "NOT ACCEPTABLE")]
+        [FormGenerator(ComponentTypeEnum.RadioGroup, "Clostridium perfringens", 7, options: new string[] { "<100", "NOT ACCEPTABLE" })]
         public string ClostridiumPerfringens { get; set; }
 
         /// <summary>
@@ -98,7 +98,7 @@ namespace SOLMEREX.Models
         /// <value>The bacillus cereus.</value>
 
         [ListGenerator("Bacillus cereus", ListItemTypeEnum.Label, true)]
-        [FormGenerator(ComponentTypeEnum.RadioGroup, "Bacillus cereus", 8, options: "<100", "NOT ACCEPTABLE")]
+        [FormGenerator(ComponentTypeEnum.RadioGroup, "Bacillus cereus", 8, options: new string[] { "<100", "NOT ACCEPTABLE" })]
         public string BacillusCereus { get; set; }
 
         /// <summary>

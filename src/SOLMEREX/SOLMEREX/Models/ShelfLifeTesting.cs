@@ -1,4 +1,4 @@
-using SOLMEREX.Form_Creator.FormGen;
+using static SOLMEREX.Form_Creator.FormGen;
 using SQLite;
 using System;
 

@@ -1,6 +1,6 @@
 using Existco.Licensing;
 using SOLMEREX.Helpers;
-using SOLMEREX.Form_Creator.DynamicFormGen;
+using static SOLMEREX.Form_Creator.DynamicFormGen;
 using SOLMEREX.Models;
 using System;
 using Xamarin.Forms;

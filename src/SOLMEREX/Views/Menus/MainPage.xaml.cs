@@ -1,8 +1,9 @@
 using FreshMvvm;
 using SOLMEREX.Controls;
 using SOLMEREX.Form_Creator;
-using SOLMEREX.Form_Creator.DynamicFormGen;
+using static SOLMEREX.Form_Creator.DynamicFormGen;
 using SOLMEREX.Models;
+using SOLMEREX.Helpers;
 using SOLMEREX.Views.Forms;
 using Syncfusion.SfDataGrid.XForms;
 using Syncfusion.SfNavigationDrawer.XForms;

@@ -5,9 +5,8 @@ using System.Data.SqlClient;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
-using SOLMEREX.Form_Creator.DynamicFormGen;
+using static SOLMEREX.Form_Creator.DynamicFormGen;
 using SOLMEREX.Helpers;
-using SOLMEREX.Views.Activities;
 using SQLite;
 using Xamarin.Forms;
 

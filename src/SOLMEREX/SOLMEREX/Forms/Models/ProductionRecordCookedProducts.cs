@@ -1,6 +1,6 @@
 using System;
 using SQLite;
-using SOLMEREX.Form_Creator.FormGen;
+using static SOLMEREX.Form_Creator.FormGen;
 
 namespace SOLMEREX.Models
 {

@@ -1,0 +1,10 @@
+namespace SOLMEREX.Views.Forms
+{
+    public class FormPageModel : BasePageModel
+    {
+    }
+
+    public class FormViewPageModel : BasePageModel
+    {
+    }
+}
