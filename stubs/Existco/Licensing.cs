@@ -2,13 +2,12 @@
 // that server is not rebuilt here, and this stand-in answers for it the one way it can: it always
 // refuses. No key activates, and nothing makes the state Licensed or Trial.
 //
-// States: before any check the state is Unhandled, the "not known yet" state the real library reports
-// before it has an answer. CheckLicenseAsync, ActivateLicenseAsync and DeleteLicenseAsync each end with
-// the answer "not licensed", LicenseStatus.Unlicensed, which comes back asynchronously as a server's
-// answer does, and raise LicenseUpdated when that changes the state. So once LicensingData.Init's check
-// has its answer the state is Unlicensed and BasePageModel.UpdateLicenseState takes its default branch
-// ("Error invalid License state!", LicenseActive and LoginActive false). ActivateLicenseAsync answers
-// ServerLicenseNotFound, which LicensePage shows as "Invalid license key".
+// States: the state is Unhandled, the state the real library reports while no licence has been handled
+// for this device, and no answer of this server ever changes it: CheckLicenseAsync finds no licence,
+// ActivateLicenseAsync refuses every key with ServerLicenseNotFound (LicensePage shows "Invalid license
+// key"), DeleteLicenseAsync has nothing to delete, so LicenseUpdated is never raised.
+// BasePageModel.UpdateLicenseState takes its default branch for it ("Error invalid License state!",
+// LicenseActive and LoginActive false).
 using System;
 using System.Threading.Tasks;
 
@@ -54,37 +53,24 @@ namespace Existco.Licensing
         {
         }
 
-        public async Task CheckLicenseAsync()
+        public Task CheckLicenseAsync()
         {
-            await Task.Yield();
-            SetState(LicenseStatus.Unlicensed);
+            return Task.CompletedTask;
         }
 
-        public async Task<ResultStatus> ActivateLicenseAsync(string licenseKey)
+        public Task<ResultStatus> ActivateLicenseAsync(string licenseKey)
         {
-            await Task.Yield();
-            SetState(LicenseStatus.Unlicensed);
-            return ResultStatus.ServerLicenseNotFound;
+            return Task.FromResult(ResultStatus.ServerLicenseNotFound);
         }
 
-        public async Task DeleteLicenseAsync()
+        public Task DeleteLicenseAsync()
         {
-            await Task.Yield();
-            SetState(LicenseStatus.Unlicensed);
+            return Task.CompletedTask;
         }
 
         // Writes the licence file of an activated licence; none is ever activated, so there is nothing to write.
         public void Save()
         {
-        }
-
-        private void SetState(LicenseStatus lsState)
-        {
-            if (LicenseState != lsState)
-            {
-                LicenseState = lsState;
-                LicenseUpdated?.Invoke(this, EventArgs.Empty);
-            }
         }
     }
 }

@@ -99,7 +99,7 @@ namespace Xamarin.Forms.Xaml
                 }
             }
             string strClrNamespace = strNamespace == FormsUri ? "Xamarin.Forms" : strNamespace.Replace("clr-namespace:", "").Split(';')[0];
-            Type tFound = FindType(strClrNamespace + "." + strName) ?? FindType(strClrNamespace + "." + strName + "Extension");
+            Type tFound = FindType(strClrNamespace + "." + strName) ?? FindType(strClrNamespace + "." + strName + "Extension") ?? FindType(strClrNamespace + "." + strName + "`1");
             if (tFound == null && strNamespace == FormsUri)
                 tFound = FindType("Xamarin.Forms.Xaml." + strName);
             if (tFound == null)
@@ -131,7 +131,6 @@ namespace Xamarin.Forms.Xaml
             XAttribute xaTypeArgs = xeElement.Attribute(XName.Get("TypeArguments", XamlUri));
             if (xaTypeArgs != null)
             {
-                tType = FindType(tType.FullName + "`1") ?? tType;
                 tType = tType.MakeGenericType(xaTypeArgs.Value.Split(',').Select(s => ResolveTypeName(s.Trim(), xeElement)).ToArray());
             }
             if (!xeElement.HasElements && !string.IsNullOrWhiteSpace(xeElement.Value) && tType.GetConstructor(Type.EmptyTypes) == null || tType.IsPrimitive || tType == typeof(string))

@@ -873,7 +873,7 @@ namespace SOLMEREX.Views
                         ComponentFontSize = Convert.ToInt16(dr[nameof(FormGenField.ComponentFontSize)].ToString()),
                         LabelMarginLeft = Convert.ToDouble(dr[nameof(FormGenField.LabelMarginLeft)].ToString()),
                         LabelMarginRight = Convert.ToDouble(dr[nameof(FormGenField.LabelMarginRight)].ToString()),
-                        LabelMarginTop = Convert.ToDouble(dr[nameof(FormGenField.LabelMarginLeft)].ToString()),
+                        LabelMarginTop = Convert.ToDouble(dr[nameof(FormGenField.LabelMarginTop)].ToString()),
                         ComponentMarginLeft = Convert.ToDouble(dr[nameof(FormGenField.ComponentMarginLeft)].ToString()),
                         ComponentMarginRight = Convert.ToDouble(dr[nameof(FormGenField.ComponentMarginRight)].ToString()),
                         ComponentMarginTop = Convert.ToDouble(dr[nameof(FormGenField.ComponentMarginTop)].ToString()),

@@ -595,7 +595,7 @@ namespace SOLMEREX.Views.Settings
                         ComponentFontSize = Convert.ToInt16(dr["ComponentFontSize"].ToString()),
                         LabelMarginLeft = Convert.ToDouble(dr["LabelMarginLeft"].ToString()),
                         LabelMarginRight = Convert.ToDouble(dr["LabelMarginRight"].ToString()),
-                        LabelMarginTop = Convert.ToDouble(dr["LabelMarginLeft"].ToString()),
+                        LabelMarginTop = Convert.ToDouble(dr["LabelMarginTop"].ToString()),
                         ComponentMarginLeft = Convert.ToDouble(dr["ComponentMarginLeft"].ToString()),
                         ComponentMarginRight = Convert.ToDouble(dr["ComponentMarginRight"].ToString()),
                         ComponentMarginTop = Convert.ToDouble(dr["ComponentMarginTop"].ToString()),
