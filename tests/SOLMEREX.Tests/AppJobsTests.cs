@@ -1,6 +1,12 @@
+using System;
+using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using Existco.Licensing;
+using Existco.Xamarin.HardwareBarcode;
+using SOLMEREX.Form_Creator;
+using SOLMEREX.Views.Settings;
+using Syncfusion.SfDataGrid.XForms;
 using SOLMEREX.Helpers;
 using SOLMEREX.Models;
 using SOLMEREX.Views.Licensing;
@@ -8,6 +14,7 @@ using SOLMEREX.Views.Menus;
 using SQLite;
 using Xamarin.Forms;
 using Xunit;
+using static SOLMEREX.Form_Creator.DynamicFormGen;
 
 namespace SOLMEREX.Tests
 {
@@ -114,6 +121,96 @@ namespace SOLMEREX.Tests
                 Assert.Equal(LicenseStatus.Unhandled, LicensingData.Licensing.LicenseState);
                 Assert.Equal("Error invalid License state!", lpmLicense.LicenseState);
                 Assert.False(btnLogin.IsEnabled);
+            }
+        }
+
+        [Fact]
+        public void CheckForUpdatesSaysItIsNotSupportedAndExitClosesTheApp()
+        {
+            AppSettings.Operator = null;
+            using (TestPlatform tpPlatform = new TestPlatform())
+            {
+                tpPlatform.Start();
+                tpPlatform.CurrentPage.ToolbarItems.Single(t => t.Text == "Check for Updates").Activate();
+                tpPlatform.WaitForAlert("Checking for updates is not supported on this platform.");
+
+                int intClosed = TestPlatform.CloseAppCalls;
+                tpPlatform.CurrentPage.ToolbarItems.Single(t => t.Text == "Exit").Activate();
+                tpPlatform.WaitForAlert("Are you sure you wish to exit the app.");
+                TestPlatform.WaitUntil(() => TestPlatform.CloseAppCalls == intClosed + 1);
+            }
+        }
+
+        [Fact]
+        public void ErrorLogsListReadAndClear()
+        {
+            AppSettings.Operator = null;
+            new DynamicFormGen(new FormGenForm { FormName = "Logs" }, MyDeclaration.SQLiteDatabase, 1);
+            DebugLog.Log("Scanner jammed");
+            TestPlatform.WaitUntil(() => DebugLog.GetDebugLogs().Result.Any(l => l.Description == "Scanner jammed"));
+            using (TestPlatform tpPlatform = new TestPlatform())
+            {
+                tpPlatform.Start();
+                tpPlatform.CurrentPage.ToolbarItems.Single(t => t.Text == "Settings").Activate();
+                tpPlatform.PageModel<SettingsPageModel>().ErrorLogsCommand.Execute(null);
+                ErrorLogsPageModel elpmLogs = tpPlatform.PageModel<ErrorLogsPageModel>();
+                TestPlatform.WaitUntil(() => elpmLogs.ErrorLogs.Count > 0);
+                Assert.Equal("Log Count: " + elpmLogs.ErrorLogs.Count, tpPlatform.CurrentPage.FindByName<Label>("lblLogCount").Text);
+
+                DebugLog dlLog = elpmLogs.ErrorLogs.First(l => l.Description == "Scanner jammed");
+                tpPlatform.CurrentPage.FindByName<SfDataGrid>("dgErrorLogs").SendGridTapped(dlLog);
+                tpPlatform.WaitForAlert(dlLog.Message());
+                TestPlatform.WaitUntil(() => (Xamarin.Essentials.Clipboard.GetTextAsync().Result ?? "").Contains("Description: Scanner jammed"));
+
+                tpPlatform.CurrentPage.ToolbarItems.Single(t => t.Text == "Clear").Activate();
+                tpPlatform.WaitForAlert("Cleared");
+                Assert.Empty(elpmLogs.ErrorLogs);
+                Assert.Equal("Log Count: 0", tpPlatform.CurrentPage.FindByName<Label>("lblLogCount").Text);
+            }
+        }
+
+        [Fact]
+        public void ClearAllDataRemovesResultsAndTheirFiles()
+        {
+            string strFile = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".pdf");
+            File.WriteAllText(strFile, "lab test");
+            SQLiteConnection scConnect = new SQLiteConnection(MyDeclaration.SQLiteDatabase);
+            scConnect.CreateTable<FormGenForm>();
+            scConnect.CreateTable<FormGenField>();
+            scConnect.CreateTable<FormGenResultHeader>();
+            scConnect.CreateTable<FormGenResult>();
+            scConnect.CreateTable<FormGenResultFiles>();
+            scConnect.Insert(new FormGenResultHeader());
+            scConnect.Insert(new FormGenResult { Result = "1" });
+            scConnect.Insert(new FormGenResultFiles { ResultFilePath = strFile });
+            AppSettings.Operator = new Operator { fldOperatorCode = 7, fldOperatorName = "Ann" };
+            using (TestPlatform tpPlatform = new TestPlatform())
+            {
+                tpPlatform.Start();
+                tpPlatform.PageModel<MainPageModel>();
+                TestPlatform.WaitUntil(() => GeneratedForms.NavDraw.DrawerContentView != null, "the forms to load");
+                tpPlatform.CurrentPage.ToolbarItems.Single(t => t.Text == "Clear All Data").Activate();
+                tpPlatform.WaitForAlert("Are you sure you want to clear all records permanently?");
+                TestPlatform.WaitUntil(() => scConnect.Table<FormGenResultFiles>().Count() == 0);
+                Assert.Equal(0, scConnect.Table<FormGenResultHeader>().Count());
+                Assert.Equal(0, scConnect.Table<FormGenResult>().Count());
+                Assert.False(File.Exists(strFile));
+            }
+            scConnect.Close();
+            AppSettings.Operator = null;
+        }
+
+        [Fact]
+        public void AScanOfAnUnknownFormNameReachesThePageOnTop()
+        {
+            AppSettings.Operator = null;
+            using (TestPlatform tpPlatform = new TestPlatform())
+            {
+                tpPlatform.Start();
+                tpPlatform.PageModel<LoginPageModel>();
+                TestPlatform.WaitUntil(() => BarcodeScanner.Current != null, "the scanner to open");
+                BarcodeScanner.Current.Scan("NoSuchForm");
+                tpPlatform.WaitForAlert("Form: NoSuchForm not found!");
             }
         }
     }
