@@ -225,7 +225,12 @@ namespace Xamarin.Forms
     {
         public static readonly BindableProperty DateProperty = BindableProperty.Create("Date", typeof(DateTime), typeof(DatePicker), null, BindingMode.TwoWay,
             propertyChanged: (b, o, n) => ((DatePicker)b).DateSelected?.Invoke(b, new DateChangedEventArgs((DateTime)o, (DateTime)n)),
-            defaultValueCreator: b => DateTime.Today);
+            coerceValue: (b, v) => CoerceDate((DatePicker)b, ((DateTime)v).Date), defaultValueCreator: b => DateTime.Today);
+        // As the real one: the date part only, within MinimumDate and MaximumDate
+        private static object CoerceDate(DatePicker dpPicker, DateTime dtDate)
+        {
+            return dtDate > dpPicker.MaximumDate ? dpPicker.MaximumDate : dtDate < dpPicker.MinimumDate ? dpPicker.MinimumDate : dtDate;
+        }
         public static readonly BindableProperty FormatProperty = BindableProperty.Create("Format", typeof(string), typeof(DatePicker), "d");
         public DateTime Date { get { return (DateTime)GetValue(DateProperty); } set { SetValue(DateProperty, value); } }
         public string Format { get { return (string)GetValue(FormatProperty); } set { SetValue(FormatProperty, value); } }

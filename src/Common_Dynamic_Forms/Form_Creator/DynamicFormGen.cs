@@ -154,7 +154,7 @@ namespace SOLMEREX.Form_Creator
                 if( FilterColumns != null)
                 {
                     if(FilterColumns.SelectedValue != null)
-                        return (List<string>) FilterColumns.SelectedValue;
+                        return FilterColumns.SelectedValue as List<string> ?? new List<string> { FilterColumns.SelectedValue.ToString() };
                     else
                         return new List<string>();
                 }
@@ -707,7 +707,7 @@ namespace SOLMEREX.Form_Creator
             try
             {
                 if (strResult == null || strResult == string.Empty)
-                    return null;
+                    return DBNull.Value;
                 else if (tType == typeof(bool))
                     return Convert.ToBoolean(strResult);
                 else if (tType == typeof(int))

@@ -700,6 +700,8 @@ namespace SOLMEREX.Form_Creator
                     GridStyle = GridStyle,
                     ShowColumnWhenGrouped = false,
                     RowHeight = 60,
+                    AllowLoadMore = true,
+                    LoadMoreCommand = this.LoadMoreCommand = new Command(LoadMore),
 
                     CanUseViewFilter = true,
                 };

@@ -25,14 +25,16 @@ namespace SOLMEREX.Views.Forms
 
     public class FormViewPageModel : BasePageModel
     {
-        // The view form of the selected record; its Edit button opens the entry form with the record's values
-        public override void Init(object initData)
+        // The view form of the selected record and its files; its Edit button opens the entry form with the record's values
+        public override async void Init(object initData)
         {
             base.Init(initData);
             DynamicFormGen dfgForm = GeneratedForms.CurrentForm;
             dfgForm.SetEditEventHandler(DataEdit_Click);
+            await dfgForm.GetFiles();
             dfgForm.SetUpDataViewForm();
             dfgForm.SetViewForm();
+            dfgForm.SetViewData();
         }
 
         protected override void ViewIsAppearing(object sender, EventArgs e)
