@@ -78,9 +78,12 @@ namespace SqlServer
             //SET IDENTITY_INSERT ... ON/OFF: SQLite takes the key values as they come
             if (Regex.IsMatch(strSql, @"^SET\s+IDENTITY_INSERT\b", m_roOptions)) return "";
 
-            //[names] and N'text'
+            //'text' and N'text' stay as they are (as 'text'): set aside while the rest is rewritten
+            List<string> lstLiterals = new List<string>();
+            strSql = Regex.Replace(strSql, @"(\bN)?'(?:[^']|'')*'", mMatch => { lstLiterals.Add(mMatch.Value.Substring(mMatch.Groups[1].Length)); return "\u0001" + (lstLiterals.Count - 1) + "\u0001"; }, m_roOptions);
+
+            //[names]
             strSql = Regex.Replace(strSql, @"\[([^\]]*)\]", "\"$1\"");
-            strSql = Regex.Replace(strSql, @"\bN'", "'", m_roOptions);
 
             //DATEADD(unit, n, GETDATE()) and GETDATE()
             strSql = Regex.Replace(strSql, @"DATEADD\s*\(\s*(YEAR|MONTH|DAY|HOUR|MINUTE|SECOND)\s*,\s*([-+]?\s*\d+)\s*,\s*GETDATE\s*\(\s*\)\s*\)",
@@ -107,6 +110,7 @@ namespace SqlServer
                 strSql = "SELECT " + strSql.Substring(mTop.Length) + " LIMIT " + mTop.Groups[1].Value;
             }
 
+            strSql = Regex.Replace(strSql, "\u0001(\\d+)\u0001", mMatch => lstLiterals[int.Parse(mMatch.Groups[1].Value)]);
             return strSql;
         }
     }

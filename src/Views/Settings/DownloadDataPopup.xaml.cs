@@ -378,7 +378,7 @@ namespace SOLMEREX.Views.Settings
 
                     Models.Operator oOperator = new Models.Operator
                     {
-                        fldOperatorCode = Convert.ToInt16(dr["fldOperatorCode"].ToString()),
+                        fldOperatorCode = Convert.ToInt32(dr["fldOperatorCode"].ToString()),
                         fldOperatorName = dr["fldOperatorName"].ToString(),
                         fldOperatorPassword = dr["fldOperatorPassword"].ToString()
                     };
