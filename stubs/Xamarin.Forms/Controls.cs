@@ -11,22 +11,16 @@ namespace Xamarin.Forms
 {
     public enum FontAttributes { None = 0, Bold = 1, Italic = 2 }
     public enum TextAlignment { Start, Center, End }
-    public enum LineBreakMode { NoWrap, WordWrap, CharacterWrap, HeadTruncation, TailTruncation, MiddleTruncation }
     public enum NamedSize { Default, Micro, Small, Medium, Large, Body, Header, Title, Subtitle, Caption }
     public enum Aspect { AspectFit, AspectFill, Fill }
     public enum TableIntent { Menu, Settings, Form, Data }
-    public enum ReturnType { Default, Done, Go, Next, Search, Send }
 
     public class Keyboard
     {
         public static Keyboard Default { get; } = new Keyboard();
         public static Keyboard Text { get; } = new Keyboard();
         public static Keyboard Numeric { get; } = new Keyboard();
-        public static Keyboard Plain { get; } = new Keyboard();
-        public static Keyboard Chat { get; } = new Keyboard();
         public static Keyboard Email { get; } = new Keyboard();
-        public static Keyboard Telephone { get; } = new Keyboard();
-        public static Keyboard Url { get; } = new Keyboard();
     }
 
     public class TextChangedEventArgs : EventArgs
@@ -34,12 +28,6 @@ namespace Xamarin.Forms
         public TextChangedEventArgs(string oldTextValue, string newTextValue) { OldTextValue = oldTextValue; NewTextValue = newTextValue; }
         public string OldTextValue { get; private set; }
         public string NewTextValue { get; private set; }
-    }
-
-    public class ToggledEventArgs : EventArgs
-    {
-        public ToggledEventArgs(bool value) { Value = value; }
-        public bool Value { get; private set; }
     }
 
     public class CheckedChangedEventArgs : EventArgs
@@ -63,8 +51,6 @@ namespace Xamarin.Forms
         public static readonly BindableProperty FontAttributesProperty = BindableProperty.Create("FontAttributes", typeof(FontAttributes), typeof(Label), FontAttributes.None);
         public static readonly BindableProperty FontFamilyProperty = BindableProperty.Create("FontFamily", typeof(string), typeof(Label), null);
         public static readonly BindableProperty HorizontalTextAlignmentProperty = BindableProperty.Create("HorizontalTextAlignment", typeof(TextAlignment), typeof(Label), TextAlignment.Start);
-        public static readonly BindableProperty VerticalTextAlignmentProperty = BindableProperty.Create("VerticalTextAlignment", typeof(TextAlignment), typeof(Label), TextAlignment.Start);
-        public static readonly BindableProperty LineBreakModeProperty = BindableProperty.Create("LineBreakMode", typeof(LineBreakMode), typeof(Label), LineBreakMode.WordWrap);
 
         public string Text { get { return (string)GetValue(TextProperty); } set { SetValue(TextProperty, value); } }
         public Color TextColor { get { return (Color)GetValue(TextColorProperty); } set { SetValue(TextColorProperty, value); } }
@@ -73,8 +59,6 @@ namespace Xamarin.Forms
         public FontAttributes FontAttributes { get { return (FontAttributes)GetValue(FontAttributesProperty); } set { SetValue(FontAttributesProperty, value); } }
         public string FontFamily { get { return (string)GetValue(FontFamilyProperty); } set { SetValue(FontFamilyProperty, value); } }
         public TextAlignment HorizontalTextAlignment { get { return (TextAlignment)GetValue(HorizontalTextAlignmentProperty); } set { SetValue(HorizontalTextAlignmentProperty, value); } }
-        public TextAlignment VerticalTextAlignment { get { return (TextAlignment)GetValue(VerticalTextAlignmentProperty); } set { SetValue(VerticalTextAlignmentProperty, value); } }
-        public LineBreakMode LineBreakMode { get { return (LineBreakMode)GetValue(LineBreakModeProperty); } set { SetValue(LineBreakModeProperty, value); } }
         public Font Font { get { return Font.SystemFontOfSize(FontSize); } set { FontSize = value.FontSize; } }
         public FormattedString FormattedText { get; set; }
     }
@@ -102,7 +86,6 @@ namespace Xamarin.Forms
         public static readonly BindableProperty FontAttributesProperty = BindableProperty.Create("FontAttributes", typeof(FontAttributes), typeof(Button), FontAttributes.None);
         public static readonly BindableProperty FontFamilyProperty = BindableProperty.Create("FontFamily", typeof(string), typeof(Button), null);
         public static readonly BindableProperty BorderWidthProperty = BindableProperty.Create("BorderWidth", typeof(double), typeof(Button), -1d);
-        public static readonly BindableProperty BorderColorProperty = BindableProperty.Create("BorderColor", typeof(Color), typeof(Button), Color.Default);
         public static readonly BindableProperty CornerRadiusProperty = BindableProperty.Create("CornerRadius", typeof(int), typeof(Button), -1);
         public static readonly BindableProperty ImageSourceProperty = BindableProperty.Create("ImageSource", typeof(ImageSource), typeof(Button), null);
 
@@ -115,13 +98,10 @@ namespace Xamarin.Forms
         public FontAttributes FontAttributes { get { return (FontAttributes)GetValue(FontAttributesProperty); } set { SetValue(FontAttributesProperty, value); } }
         public string FontFamily { get { return (string)GetValue(FontFamilyProperty); } set { SetValue(FontFamilyProperty, value); } }
         public double BorderWidth { get { return (double)GetValue(BorderWidthProperty); } set { SetValue(BorderWidthProperty, value); } }
-        public Color BorderColor { get { return (Color)GetValue(BorderColorProperty); } set { SetValue(BorderColorProperty, value); } }
         public int CornerRadius { get { return (int)GetValue(CornerRadiusProperty); } set { SetValue(CornerRadiusProperty, value); } }
         public ImageSource ImageSource { get { return (ImageSource)GetValue(ImageSourceProperty); } set { SetValue(ImageSourceProperty, value); } }
 
         public event EventHandler Clicked;
-        public event EventHandler Pressed;
-        public event EventHandler Released;
 
         private void OnCommandChanged(ICommand cmdOld, ICommand cmdNew)
         {
@@ -146,12 +126,10 @@ namespace Xamarin.Forms
         {
             if (!IsEnabled)
                 return;
-            Pressed?.Invoke(this, EventArgs.Empty);
             Clicked?.Invoke(this, EventArgs.Empty);
             ICommand cmdCommand = Command;
             if (cmdCommand != null && cmdCommand.CanExecute(CommandParameter))
                 cmdCommand.Execute(CommandParameter);
-            Released?.Invoke(this, EventArgs.Empty);
         }
     }
 
@@ -163,8 +141,6 @@ namespace Xamarin.Forms
         public static readonly BindableProperty TextColorProperty = BindableProperty.Create("TextColor", typeof(Color), typeof(InputView), Color.Default);
         public static readonly BindableProperty FontSizeProperty = BindableProperty.Create("FontSize", typeof(double), typeof(InputView), -1d);
         public static readonly BindableProperty KeyboardProperty = BindableProperty.Create("Keyboard", typeof(Keyboard), typeof(InputView), Keyboard.Default);
-        public static readonly BindableProperty IsReadOnlyProperty = BindableProperty.Create("IsReadOnly", typeof(bool), typeof(InputView), false);
-        public static readonly BindableProperty MaxLengthProperty = BindableProperty.Create("MaxLength", typeof(int), typeof(InputView), int.MaxValue);
 
         public string Text { get { return (string)GetValue(TextProperty); } set { SetValue(TextProperty, value); } }
         public string Placeholder { get { return (string)GetValue(PlaceholderProperty); } set { SetValue(PlaceholderProperty, value); } }
@@ -172,10 +148,7 @@ namespace Xamarin.Forms
         [TypeConverter(typeof(FontSizeConverter))]
         public double FontSize { get { return (double)GetValue(FontSizeProperty); } set { SetValue(FontSizeProperty, value); } }
         public Keyboard Keyboard { get { return (Keyboard)GetValue(KeyboardProperty); } set { SetValue(KeyboardProperty, value); } }
-        public bool IsReadOnly { get { return (bool)GetValue(IsReadOnlyProperty); } set { SetValue(IsReadOnlyProperty, value); } }
-        public int MaxLength { get { return (int)GetValue(MaxLengthProperty); } set { SetValue(MaxLengthProperty, value); } }
         public FontAttributes FontAttributes { get; set; }
-        public Color PlaceholderColor { get; set; }
 
         public event EventHandler<TextChangedEventArgs> TextChanged;
         public event EventHandler Completed;
@@ -188,7 +161,6 @@ namespace Xamarin.Forms
         public static readonly BindableProperty IsPasswordProperty = BindableProperty.Create("IsPassword", typeof(bool), typeof(Entry), false);
         public bool IsPassword { get { return (bool)GetValue(IsPasswordProperty); } set { SetValue(IsPasswordProperty, value); } }
         public TextAlignment HorizontalTextAlignment { get; set; }
-        public ReturnType ReturnType { get; set; }
     }
 
     public enum EditorAutoSizeOption { Disabled, TextChanges }
@@ -200,16 +172,12 @@ namespace Xamarin.Forms
 
     public class SearchBar : InputView
     {
-        public ICommand SearchCommand { get; set; }
-        public event EventHandler SearchButtonPressed;
     }
 
     public class Switch : View
     {
-        public static readonly BindableProperty IsToggledProperty = BindableProperty.Create("IsToggled", typeof(bool), typeof(Switch), false, BindingMode.TwoWay,
-            propertyChanged: (b, o, n) => ((Switch)b).Toggled?.Invoke(b, new ToggledEventArgs((bool)n)));
+        public static readonly BindableProperty IsToggledProperty = BindableProperty.Create("IsToggled", typeof(bool), typeof(Switch), false, BindingMode.TwoWay);
         public bool IsToggled { get { return (bool)GetValue(IsToggledProperty); } set { SetValue(IsToggledProperty, value); } }
-        public event EventHandler<ToggledEventArgs> Toggled;
     }
 
     public class CheckBox : View
@@ -265,7 +233,6 @@ namespace Xamarin.Forms
         public int SelectedIndex { get { return (int)GetValue(SelectedIndexProperty); } set { SetValue(SelectedIndexProperty, value); } }
         public string Title { get { return (string)GetValue(TitleProperty); } set { SetValue(TitleProperty, value); } }
         public IList<string> Items { get; } = new List<string>();
-        public event EventHandler SelectedIndexChanged;
 
         private IList ItemList { get { return ItemsSource ?? (IList)Items; } }
 
@@ -277,7 +244,6 @@ namespace Xamarin.Forms
         private void SelectedIndex_Changed(int intIndex)
         {
             SelectedItem = intIndex >= 0 && intIndex < ItemList.Count ? ItemList[intIndex] : null;
-            SelectedIndexChanged?.Invoke(this, EventArgs.Empty);
         }
     }
 
@@ -285,18 +251,6 @@ namespace Xamarin.Forms
     {
         public static readonly BindableProperty ProgressProperty = BindableProperty.Create("Progress", typeof(double), typeof(ProgressBar), 0d);
         public double Progress { get { return (double)GetValue(ProgressProperty); } set { SetValue(ProgressProperty, value); } }
-    }
-
-    public class ActivityIndicator : View
-    {
-        public static readonly BindableProperty IsRunningProperty = BindableProperty.Create("IsRunning", typeof(bool), typeof(ActivityIndicator), false);
-        public bool IsRunning { get { return (bool)GetValue(IsRunningProperty); } set { SetValue(IsRunningProperty, value); } }
-        public Color Color { get; set; }
-    }
-
-    public class BoxView : View
-    {
-        public Color Color { get; set; }
     }
 
     [TypeConverter(typeof(ImageSourceConverter))]
@@ -347,12 +301,6 @@ namespace Xamarin.Forms
         public string Url { get; set; }
     }
 
-    public sealed class HtmlWebViewSource : WebViewSource
-    {
-        public string Html { get; set; }
-        public string BaseUrl { get; set; }
-    }
-
     public class WebView : View
     {
         public static readonly BindableProperty SourceProperty = BindableProperty.Create("Source", typeof(WebViewSource), typeof(WebView), null);
@@ -386,12 +334,6 @@ namespace Xamarin.Forms
             set { this.Content_Changed(m_vView, value); m_vView = value; }
         }
         internal override IEnumerable<Element> LogicalChildrenInternal { get { return new Element[] { m_vView }; } }
-    }
-
-    public class TextCell : Cell
-    {
-        public string Text { get; set; }
-        public string Detail { get; set; }
     }
 
     [ContentProperty("Children")]

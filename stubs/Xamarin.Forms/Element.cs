@@ -22,9 +22,6 @@ namespace Xamarin.Forms
         private Element m_elParent;
         internal readonly Dictionary<string, object> m_dicNames = new Dictionary<string, object>();
 
-        public string StyleId { get; set; }
-        public string ClassId { get; set; }
-        public string AutomationId { get; set; }
 
         public Element Parent
         {
@@ -142,9 +139,6 @@ namespace Xamarin.Forms
 
     public class FocusEventArgs : EventArgs
     {
-        public FocusEventArgs(VisualElement visualElement, bool isFocused) { VisualElement = visualElement; IsFocused = isFocused; }
-        public VisualElement VisualElement { get; private set; }
-        public bool IsFocused { get; private set; }
     }
 
     public class VisualElement : Element
@@ -156,8 +150,6 @@ namespace Xamarin.Forms
         public static readonly BindableProperty WidthRequestProperty = BindableProperty.Create("WidthRequest", typeof(double), typeof(VisualElement), -1d);
         public static readonly BindableProperty HeightRequestProperty = BindableProperty.Create("HeightRequest", typeof(double), typeof(VisualElement), -1d);
         public static readonly BindableProperty MinimumHeightRequestProperty = BindableProperty.Create("MinimumHeightRequest", typeof(double), typeof(VisualElement), -1d);
-        public static readonly BindableProperty MinimumWidthRequestProperty = BindableProperty.Create("MinimumWidthRequest", typeof(double), typeof(VisualElement), -1d);
-        public static readonly BindableProperty InputTransparentProperty = BindableProperty.Create("InputTransparent", typeof(bool), typeof(VisualElement), false);
         public static readonly BindableProperty TabIndexProperty = BindableProperty.Create("TabIndex", typeof(int), typeof(VisualElement), 0);
         public static readonly BindableProperty IsTabStopProperty = BindableProperty.Create("IsTabStop", typeof(bool), typeof(VisualElement), true);
         public static readonly BindableProperty StyleProperty = BindableProperty.Create("Style", typeof(Style), typeof(VisualElement), null,
@@ -172,19 +164,11 @@ namespace Xamarin.Forms
         public double WidthRequest { get { return (double)GetValue(WidthRequestProperty); } set { SetValue(WidthRequestProperty, value); } }
         public double HeightRequest { get { return (double)GetValue(HeightRequestProperty); } set { SetValue(HeightRequestProperty, value); } }
         public double MinimumHeightRequest { get { return (double)GetValue(MinimumHeightRequestProperty); } set { SetValue(MinimumHeightRequestProperty, value); } }
-        public double MinimumWidthRequest { get { return (double)GetValue(MinimumWidthRequestProperty); } set { SetValue(MinimumWidthRequestProperty, value); } }
-        public bool InputTransparent { get { return (bool)GetValue(InputTransparentProperty); } set { SetValue(InputTransparentProperty, value); } }
         public int TabIndex { get { return (int)GetValue(TabIndexProperty); } set { SetValue(TabIndexProperty, value); } }
         public bool IsTabStop { get { return (bool)GetValue(IsTabStopProperty); } set { SetValue(IsTabStopProperty, value); } }
         public Style Style { get { return (Style)GetValue(StyleProperty); } set { SetValue(StyleProperty, value); } }
         public double Width { get { return -1; } }
         public double Height { get { return -1; } }
-        public double TranslationX { get; set; }
-        public double TranslationY { get; set; }
-        public double Rotation { get; set; }
-        public double Scale { get; set; } = 1;
-        public bool IsFocused { get; private set; }
-        public IList<Behavior> Behaviors { get; } = new List<Behavior>();
 
         public ResourceDictionary Resources
         {
@@ -194,8 +178,6 @@ namespace Xamarin.Forms
 
         internal ResourceDictionary ResourcesOrNull { get { return m_rdResources; } }
 
-        public event EventHandler<FocusEventArgs> Focused;
-        public event EventHandler<FocusEventArgs> Unfocused;
 
         public INavigation Navigation
         {
@@ -210,15 +192,7 @@ namespace Xamarin.Forms
 
         public bool Focus()
         {
-            IsFocused = true;
-            Focused?.Invoke(this, new FocusEventArgs(this, true));
             return true;
-        }
-
-        public void Unfocus()
-        {
-            IsFocused = false;
-            Unfocused?.Invoke(this, new FocusEventArgs(this, false));
         }
 
         // An implicit style (keyed by its target type) applies when the element joins a tree.
@@ -256,7 +230,6 @@ namespace Xamarin.Forms
     {
         public static readonly BindableProperty PaddingProperty = BindableProperty.Create("Padding", typeof(Thickness), typeof(Layout), default(Thickness));
         public Thickness Padding { get { return (Thickness)GetValue(PaddingProperty); } set { SetValue(PaddingProperty, value); } }
-        public bool IsClippedToBounds { get; set; }
     }
 
     [ContentProperty("Children")]
@@ -403,13 +376,6 @@ namespace Xamarin.Forms
         internal override IEnumerable<Element> LogicalChildrenInternal { get { return new Element[] { Content }; } }
     }
 
-    public class Frame : ContentView
-    {
-        public bool HasShadow { get; set; }
-        public Color BorderColor { get; set; }
-        public float CornerRadius { get; set; }
-    }
-
     public static class ElementContentExtensions
     {
         internal static void Content_Changed(this Element elOwner, Element elOld, Element elNew)
@@ -421,7 +387,6 @@ namespace Xamarin.Forms
         }
     }
 
-    public abstract class Behavior : BindableObject { }
 
     public interface IGestureRecognizer { }
 

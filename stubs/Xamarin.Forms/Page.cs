@@ -24,21 +24,6 @@ namespace Xamarin.Forms.Internals
         public TaskCompletionSource<bool> Result { get; private set; }
         public void SetResult(bool result) { Result.TrySetResult(result); }
     }
-
-    public class ActionSheetArguments
-    {
-        public ActionSheetArguments(string title, string cancel, string destruction, IEnumerable<string> buttons)
-        {
-            Title = title; Cancel = cancel; Destruction = destruction; Buttons = buttons?.ToList() ?? new List<string>();
-            Result = new TaskCompletionSource<string>();
-        }
-        public string Title { get; private set; }
-        public string Cancel { get; private set; }
-        public string Destruction { get; private set; }
-        public IEnumerable<string> Buttons { get; private set; }
-        public TaskCompletionSource<string> Result { get; private set; }
-        public void SetResult(string result) { Result.TrySetResult(result); }
-    }
 }
 
 namespace Xamarin.Forms
@@ -108,8 +93,6 @@ namespace Xamarin.Forms
     public class Page : VisualElement
     {
         public const string AlertSignalName = "Xamarin.SendAlert";
-        public const string ActionSheetSignalName = "Xamarin.ShowActionSheet";
-        public const string BusySetSignalName = "Xamarin.BusySet";
 
         public static readonly BindableProperty TitleProperty = BindableProperty.Create("Title", typeof(string), typeof(Page), null);
         public static readonly BindableProperty IsBusyProperty = BindableProperty.Create("IsBusy", typeof(bool), typeof(Page), false);
@@ -172,12 +155,6 @@ namespace Xamarin.Forms
             return aaArgs.Result.Task;
         }
 
-        public Task<string> DisplayActionSheet(string title, string cancel, string destruction, params string[] buttons)
-        {
-            ActionSheetArguments asaArgs = new ActionSheetArguments(title, cancel, destruction, buttons);
-            MessagingCenter.Send(this, ActionSheetSignalName, asaArgs);
-            return asaArgs.Result.Task;
-        }
     }
 
     [ContentProperty("Content")]
@@ -196,19 +173,14 @@ namespace Xamarin.Forms
     public interface INavigation
     {
         IReadOnlyList<Page> NavigationStack { get; }
-        IReadOnlyList<Page> ModalStack { get; }
         Task PushAsync(Page page);
         Task PushAsync(Page page, bool animated);
         Task<Page> PopAsync();
         Task<Page> PopAsync(bool animated);
-        Task PopToRootAsync();
-        Task PopToRootAsync(bool animated);
         Task PushModalAsync(Page page);
         Task PushModalAsync(Page page, bool animated);
         Task<Page> PopModalAsync();
         Task<Page> PopModalAsync(bool animated);
-        void InsertPageBefore(Page page, Page before);
-        void RemovePage(Page page);
     }
 
     // The navigation of a NavigationPage (its stack) or of the application (modal stack only).
@@ -229,17 +201,12 @@ namespace Xamarin.Forms
         }
 
         public IReadOnlyList<Page> NavigationStack { get { return m_npOwner == null ? new List<Page>() : m_npOwner.m_lstStack.ToList(); } }
-        public IReadOnlyList<Page> ModalStack { get { return Application.Current.m_lstModal.ToList(); } }
         public Task PushAsync(Page page) { return Owner.PushAsync(page); }
         public Task PushAsync(Page page, bool animated) { return Owner.PushAsync(page, animated); }
         public Task<Page> PopAsync() { return Owner.PopAsync(); }
         public Task<Page> PopAsync(bool animated) { return Owner.PopAsync(animated); }
-        public Task PopToRootAsync() { return Owner.PopToRootAsync(); }
-        public Task PopToRootAsync(bool animated) { return Owner.PopToRootAsync(animated); }
         public Task PushModalAsync(Page page) { return PushModalAsync(page, true); }
         public Task<Page> PopModalAsync() { return PopModalAsync(true); }
-        public void InsertPageBefore(Page page, Page before) { Owner.m_lstStack.Insert(Owner.m_lstStack.IndexOf(before), page); page.Parent = Owner; }
-        public void RemovePage(Page page) { Owner.m_lstStack.Remove(page); Application.Current?.UpdateShown(); }
 
         public Task PushModalAsync(Page page, bool animated)
         {
@@ -264,11 +231,8 @@ namespace Xamarin.Forms
     public class NavigationPage : Page
     {
         public static readonly BindableProperty HasNavigationBarProperty = BindableProperty.CreateAttached("HasNavigationBar", typeof(bool), typeof(NavigationPage), true);
-        public static readonly BindableProperty HasBackButtonProperty = BindableProperty.CreateAttached("HasBackButton", typeof(bool), typeof(NavigationPage), true);
         public static readonly BindableProperty TitleViewProperty = BindableProperty.CreateAttached("TitleView", typeof(View), typeof(NavigationPage), null,
             propertyChanged: (b, o, n) => { ((Element)b).Content_Changed((View)o, (View)n); });
-        public static readonly BindableProperty BarBackgroundColorProperty = BindableProperty.Create("BarBackgroundColor", typeof(Color), typeof(NavigationPage), Color.Default);
-        public static readonly BindableProperty BarTextColorProperty = BindableProperty.Create("BarTextColor", typeof(Color), typeof(NavigationPage), Color.Default);
 
         internal readonly List<Page> m_lstStack = new List<Page>();
 
@@ -281,8 +245,6 @@ namespace Xamarin.Forms
         }
 
         internal INavigation NavigationProxy { get; private set; }
-        public Color BarBackgroundColor { get { return (Color)GetValue(BarBackgroundColorProperty); } set { SetValue(BarBackgroundColorProperty, value); } }
-        public Color BarTextColor { get { return (Color)GetValue(BarTextColorProperty); } set { SetValue(BarTextColorProperty, value); } }
         public Page CurrentPage { get { return m_lstStack.LastOrDefault(); } }
         public Page RootPage { get { return m_lstStack.FirstOrDefault(); } }
 
@@ -290,7 +252,6 @@ namespace Xamarin.Forms
 
         public static bool GetHasNavigationBar(BindableObject page) { return (bool)page.GetValue(HasNavigationBarProperty); }
         public static void SetHasNavigationBar(BindableObject page, bool value) { page.SetValue(HasNavigationBarProperty, value); }
-        public static void SetHasBackButton(Page page, bool value) { page.SetValue(HasBackButtonProperty, value); }
         public static View GetTitleView(BindableObject bindable) { return (View)bindable.GetValue(TitleViewProperty); }
         public static void SetTitleView(BindableObject bindable, View value) { bindable.SetValue(TitleViewProperty, value); }
 
@@ -314,16 +275,6 @@ namespace Xamarin.Forms
             m_lstStack.RemoveAt(m_lstStack.Count - 1);
             Application.Current?.UpdateShown();
             return Task.FromResult(pgTop);
-        }
-
-        public Task PopToRootAsync() { return PopToRootAsync(true); }
-
-        public Task PopToRootAsync(bool animated)
-        {
-            if (m_lstStack.Count > 1)
-                m_lstStack.RemoveRange(1, m_lstStack.Count - 1);
-            Application.Current?.UpdateShown();
-            return Task.CompletedTask;
         }
 
         protected override bool OnBackButtonPressed()
@@ -396,8 +347,6 @@ namespace Xamarin.Forms
             OnStart();
         }
 
-        public void SendSleep() { OnSleep(); }
-        public void SendResume() { OnResume(); }
 
         // The pages on screen: the top modal page or the main page, down through navigation pages to the current one.
         // Those that left get Disappearing, those that came get Appearing.

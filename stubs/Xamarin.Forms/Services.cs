@@ -11,7 +11,6 @@ using System.Windows.Input;
 namespace Xamarin.Forms
 {
     public enum TargetPlatform { Other, iOS, Android, WinPhone, Windows }
-    public enum TargetIdiom { Unsupported, Phone, Tablet, Desktop, TV, Watch }
 
     public static class Forms
     {
@@ -29,7 +28,6 @@ namespace Xamarin.Forms
 
         public static string RuntimePlatform { get { return Android; } }
         public static TargetPlatform OS { get { return TargetPlatform.Android; } }
-        public static TargetIdiom Idiom { get { return TargetIdiom.Tablet; } }
 
         public static double GetNamedSize(NamedSize size, Type targetElementType)
         {
@@ -47,18 +45,6 @@ namespace Xamarin.Forms
 
         // There is no UI loop here: the action runs at once on the calling thread.
         public static void BeginInvokeOnMainThread(Action action) { action(); }
-
-        public static Task InvokeOnMainThreadAsync(Action action)
-        {
-            action();
-            return Task.CompletedTask;
-        }
-
-        public static void StartTimer(TimeSpan interval, Func<bool> callback)
-        {
-            Timer tmrTimer = null;
-            tmrTimer = new Timer(o => { if (!callback()) tmrTimer.Dispose(); }, null, interval, interval);
-        }
     }
 
     public enum DependencyFetchTarget { GlobalInstance, NewInstance }
@@ -79,15 +65,6 @@ namespace Xamarin.Forms
                 foreach (Type tInterface in typeof(TImpl).GetInterfaces())
                     if (!ms_dicTypes.ContainsKey(tInterface))
                         ms_dicTypes[tInterface] = typeof(TImpl);
-            }
-        }
-
-        public static void RegisterSingleton<T>(T instance) where T : class
-        {
-            lock (ms_dicTypes)
-            {
-                ms_dicTypes[typeof(T)] = instance.GetType();
-                ms_dicInstances[typeof(T)] = instance;
             }
         }
 
@@ -201,7 +178,6 @@ namespace Xamarin.Forms
     {
         private readonly Dictionary<string, object> m_dicValues = new Dictionary<string, object>();
 
-        public ICollection<ResourceDictionary> MergedDictionaries { get; } = new List<ResourceDictionary>();
 
         public object this[string index]
         {
@@ -229,12 +205,7 @@ namespace Xamarin.Forms
 
         public bool TryGetValue(string key, out object value)
         {
-            if (m_dicValues.TryGetValue(key, out value))
-                return true;
-            foreach (ResourceDictionary rdMerged in MergedDictionaries)
-                if (rdMerged.TryGetValue(key, out value))
-                    return true;
-            return false;
+            return m_dicValues.TryGetValue(key, out value);
         }
 
         public IEnumerator<KeyValuePair<string, object>> GetEnumerator() { return m_dicValues.GetEnumerator(); }
@@ -253,14 +224,11 @@ namespace Xamarin.Forms
     {
         public Style(Type targetType) { TargetType = targetType; }
         public Type TargetType { get; private set; }
-        public Style BasedOn { get; set; }
-        public bool ApplyToDerivedTypes { get; set; }
         public IList<Setter> Setters { get; } = new List<Setter>();
 
         // The setters give their values to the properties that hold no value of their own.
         internal void ApplyTo(BindableObject boTarget)
         {
-            BasedOn?.ApplyTo(boTarget);
             foreach (Setter sSetter in Setters)
                 if (!boTarget.IsSet(sSetter.Property))
                     boTarget.SetValue(sSetter.Property, ValueConverter.ConvertTo(sSetter.Value is IPlatformValue pvValue ? pvValue.Value : sSetter.Value, sSetter.Property.ReturnType));

@@ -28,15 +28,8 @@ namespace Xamarin.Forms
         public static readonly Color Black = FromRgb(0, 0, 0);
         public static readonly Color White = FromRgb(255, 255, 255);
         public static readonly Color Red = FromRgb(255, 0, 0);
-        public static readonly Color Green = FromRgb(0, 128, 0);
-        public static readonly Color Blue = FromRgb(0, 0, 255);
-        public static readonly Color Gray = FromRgb(128, 128, 128);
         public static readonly Color LightGray = FromRgb(211, 211, 211);
-        public static readonly Color DarkGray = FromRgb(169, 169, 169);
         public static readonly Color LightBlue = FromRgb(173, 216, 230);
-        public static readonly Color Yellow = FromRgb(255, 255, 0);
-        public static readonly Color Orange = FromRgb(255, 165, 0);
-        public static readonly Color Accent = FromRgb(33, 150, 243);
 
         public static Color FromRgb(int r, int g, int b) { return new Color(r / 255.0, g / 255.0, b / 255.0, 1); }
         public static Color FromRgb(double r, double g, double b) { return new Color(r, g, b, 1); }
@@ -53,12 +46,6 @@ namespace Xamarin.Forms
             return FromRgba((int)(uiValue >> 16) & 0xFF, (int)(uiValue >> 8) & 0xFF, (int)uiValue & 0xFF, intAlpha);
         }
 
-        public string ToHex()
-        {
-            return string.Format("#{0:X2}{1:X2}{2:X2}{3:X2}", (int)(A * 255), (int)(R * 255), (int)(G * 255), (int)(B * 255));
-        }
-
-        public override string ToString() { return IsDefault ? "Default" : ToHex(); }
     }
 
     public sealed class ColorTypeConverter : TypeConverter
@@ -87,8 +74,6 @@ namespace Xamarin.Forms
         public double Top { get; set; }
         public double Right { get; set; }
         public double Bottom { get; set; }
-        public double HorizontalThickness { get { return Left + Right; } }
-        public double VerticalThickness { get { return Top + Bottom; } }
         public static implicit operator Thickness(double uniformSize) { return new Thickness(uniformSize); }
     }
 
@@ -120,9 +105,6 @@ namespace Xamarin.Forms
         public GridLength(double value, GridUnitType type) { Value = value; GridUnitType = type; }
         public double Value { get; }
         public GridUnitType GridUnitType { get; }
-        public bool IsAbsolute { get { return GridUnitType == GridUnitType.Absolute; } }
-        public bool IsAuto { get { return GridUnitType == GridUnitType.Auto; } }
-        public bool IsStar { get { return GridUnitType == GridUnitType.Star; } }
         public static implicit operator GridLength(double absoluteValue) { return new GridLength(absoluteValue); }
     }
 
