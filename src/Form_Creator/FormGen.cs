@@ -159,11 +159,9 @@ namespace SOLMEREX.Form_Creator
                 LabelContent = strLabel;
                 Order = intOrder;
                 Required = required;
-                DefaultValue = defaultValue;
                 RadioButtonLabels = (options ?? components ?? new string[0]).ToList();
             }
 
-            public string DefaultValue { get; set; } = "";
             public double StepValue { get; set; } = 1;
 
             public FormGeneratorAttribute(ComponentTypeEnum ctType, string strLabel, int intOrder, bool blnRequired, string strPlaceholder)
@@ -194,12 +192,7 @@ namespace SOLMEREX.Form_Creator
             {
                 Header = strHeader;
                 Type = litType;
-                IsCritical = isCritial;
-                FalseIfEmpty = falseifEmpty;
             }
-
-            public bool IsCritical { get; set; }
-            public bool FalseIfEmpty { get; set; } = true;
 
             public ListGeneratorAttribute(string strHeader, ListItemTypeEnum litType, bool blnVisible)
             {

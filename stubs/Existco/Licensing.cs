@@ -34,7 +34,7 @@ namespace Existco.Licensing
     {
         public event EventHandler LicenseUpdated;
 
-        public LicenseStatus LicenseState { get; private set; } = LicenseStatus.Unhandled;
+        public LicenseStatus LicenseState { get; } = LicenseStatus.Unhandled;
 
         // No licence, so no expiry.
         public DateTime ExpiryUTC

@@ -97,14 +97,14 @@ namespace Xamarin.Forms
             if (property.CoerceValue != null)
                 value = property.CoerceValue(this, value);
             object objOld = GetValue(property);
-            bool blnWasSet = m_dicValues.ContainsKey(property);
-            if (blnWasSet && Equals(objOld, value))
+            if (Equals(objOld, value))
+            {
+                m_dicValues[property] = value;
                 return;
+            }
             property.PropertyChanging?.Invoke(this, objOld, value);
             OnPropertyChanging(property.PropertyName);
             m_dicValues[property] = value;
-            if (Equals(objOld, value) && property != BindingContextProperty)
-                return;
             property.PropertyChanged?.Invoke(this, objOld, value);
             OnPropertyChanged(property.PropertyName);
             BindingBase bbBinding;
@@ -152,7 +152,6 @@ namespace Xamarin.Forms
             if (!bindable.m_blnContextInherited)
                 return;
             bindable.SetValueCore(BindingContextProperty, value, null);
-            bindable.m_blnContextInherited = true;
         }
 
         protected virtual void OnBindingContextChanged()
@@ -208,6 +207,8 @@ namespace Xamarin.Forms
         public object ConverterParameter { get; set; }
         public object Source { get; set; }
 
+        // Bindings are updated one at a time, as on the one UI thread of a device, whichever thread raises the change.
+        private static readonly object ms_objUpdating = new object();
         private BindableObject m_boTarget;
         private BindableProperty m_bpProperty;
         private readonly List<INotifyPropertyChanged> m_lstWatched = new List<INotifyPropertyChanged>();
@@ -229,6 +230,12 @@ namespace Xamarin.Forms
 
         internal override void Apply(BindableObject boTarget, BindableProperty bpProperty)
         {
+            lock (ms_objUpdating)
+                ApplyCore(boTarget, bpProperty);
+        }
+
+        private void ApplyCore(BindableObject boTarget, BindableProperty bpProperty)
+        {
             Unapply();
             m_boTarget = boTarget;
             m_bpProperty = bpProperty;
@@ -241,21 +248,20 @@ namespace Xamarin.Forms
 
         internal override void Unapply()
         {
-            foreach (INotifyPropertyChanged npcSource in m_lstWatched)
-                npcSource.PropertyChanged -= OnSourcePropertyChanged;
-            m_lstWatched.Clear();
-            m_objLeaf = null;
-            m_piLeaf = null;
+            lock (ms_objUpdating)
+            {
+                foreach (INotifyPropertyChanged npcSource in m_lstWatched)
+                    npcSource.PropertyChanged -= OnSourcePropertyChanged;
+                m_lstWatched.Clear();
+                m_objLeaf = null;
+                m_piLeaf = null;
+            }
         }
 
         // Walks the path from the source, watching every object on the way, down to the leaf property.
         private void Resolve()
         {
-            foreach (INotifyPropertyChanged npcSource in m_lstWatched)
-                npcSource.PropertyChanged -= OnSourcePropertyChanged;
-            m_lstWatched.Clear();
-            m_objLeaf = null;
-            m_piLeaf = null;
+            Unapply();
             object objCurrent = Source ?? m_boTarget.BindingContext;
             if (string.IsNullOrEmpty(Path) || Path == SelfPath)
             {
@@ -288,11 +294,14 @@ namespace Xamarin.Forms
 
         private void OnSourcePropertyChanged(object sender, PropertyChangedEventArgs e)
         {
-            if (m_blnUpdating)
-                return;
-            Resolve();
-            if (EffectiveMode != BindingMode.OneWayToSource && EffectiveMode != BindingMode.OneTime)
-                SourceChanged();
+            lock (ms_objUpdating)
+            {
+                if (m_blnUpdating || m_boTarget == null)
+                    return;
+                Resolve();
+                if (EffectiveMode != BindingMode.OneWayToSource && EffectiveMode != BindingMode.OneTime)
+                    SourceChanged();
+            }
         }
 
         private void SourceChanged()
@@ -324,6 +333,12 @@ namespace Xamarin.Forms
         }
 
         internal override void TargetChanged()
+        {
+            lock (ms_objUpdating)
+                TargetChangedCore();
+        }
+
+        private void TargetChangedCore()
         {
             if (m_blnUpdating || m_piLeaf == null || !m_piLeaf.CanWrite || m_objLeaf == null)
                 return;

@@ -54,17 +54,12 @@ namespace Xamarin.Forms
         private static readonly Dictionary<Type, Type> ms_dicTypes = new Dictionary<Type, Type>();
         private static readonly Dictionary<Type, object> ms_dicInstances = new Dictionary<Type, object>();
 
-        public static void Register<T>() where T : class { Register<T, T>(); }
-
         public static void Register<T, TImpl>() where T : class where TImpl : class, T
         {
             lock (ms_dicTypes)
             {
                 ms_dicTypes[typeof(T)] = typeof(TImpl);
                 ms_dicInstances.Remove(typeof(T));
-                foreach (Type tInterface in typeof(TImpl).GetInterfaces())
-                    if (!ms_dicTypes.ContainsKey(tInterface))
-                        ms_dicTypes[tInterface] = typeof(TImpl);
             }
         }
 

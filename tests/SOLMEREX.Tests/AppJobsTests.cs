@@ -67,24 +67,29 @@ namespace SOLMEREX.Tests
 
                 lpmLogin.LoginCommand.Execute(null);
                 tpPlatform.WaitForAlert("No Data Available, Please Download Data!");
+                TestPlatform.WaitUntil(() => lpmLogin.OperatorCode == "" && lpmLogin.OperatorPassword == "");
 
                 SetOperators(new Operator { fldOperatorCode = 12, fldOperatorName = "Bob", fldOperatorPassword = "pw" });
                 lpmLogin.LoginCommand.Execute(null);
                 tpPlatform.WaitForAlert("Please enter Operator Code!");
+                TestPlatform.WaitUntil(() => lpmLogin.OperatorCode == "" && lpmLogin.OperatorPassword == "");
 
                 eCode.Text = "ab";
                 Assert.Equal("ab", lpmLogin.OperatorCode);
                 lpmLogin.LoginCommand.Execute(null);
                 tpPlatform.WaitForAlert("Invalid Operator Code!");
+                TestPlatform.WaitUntil(() => lpmLogin.OperatorCode == "" && lpmLogin.OperatorPassword == "");
 
                 eCode.Text = "12";
                 lpmLogin.LoginCommand.Execute(null);
                 tpPlatform.WaitForAlert("Please enter Password!");
+                TestPlatform.WaitUntil(() => lpmLogin.OperatorCode == "" && lpmLogin.OperatorPassword == "");
 
                 eCode.Text = "12";
                 ePassword.Text = "nope";
                 lpmLogin.LoginCommand.Execute(null);
                 tpPlatform.WaitForAlert("Invalid Operator Code or Password!");
+                TestPlatform.WaitUntil(() => lpmLogin.OperatorCode == "" && lpmLogin.OperatorPassword == "");
                 Assert.Equal("", eCode.Text);
 
                 eCode.Text = "12";
