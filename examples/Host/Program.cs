@@ -1,6 +1,7 @@
 // The host's part of the app, what the Android head does and no more: it initialises Forms, creates the App,
 // shows its main page, answers its alerts the way a platform does (the user dismisses each one), and hands it
-// the platform service that closes the app. It prints what is on screen and stops.
+// the platform service that closes the app, and asks once for an update when an update server is given.
+// It prints what is on screen and stops.
 using System;
 using System.Linq;
 using SOLMEREX;
@@ -34,6 +35,8 @@ namespace Host
 
             App appApp = new App();
             appApp.SendStart();
+            if (Existco.AndroidUpdate.UpdateManager.UpdateCapable)
+                Existco.AndroidUpdate.UpdateManager.CheckForUpdates().Wait();
 
             Page pgShown = ((NavigationPage)appApp.MainPage).CurrentPage;
             Console.WriteLine("Page: " + pgShown.GetType().FullName);

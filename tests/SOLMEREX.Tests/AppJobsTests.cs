@@ -130,20 +130,32 @@ namespace SOLMEREX.Tests
         }
 
         [Fact]
-        public void CheckForUpdatesSaysItIsNotSupportedAndExitClosesTheApp()
+        public void CheckForUpdatesComparesTheServersVersionAndExitClosesTheApp()
         {
             AppSettings.Operator = null;
+            string strServer = Path.GetTempFileName();
             using (TestPlatform tpPlatform = new TestPlatform())
             {
                 tpPlatform.Start();
                 tpPlatform.CurrentPage.ToolbarItems.Single(t => t.Text == "Check for Updates").Activate();
                 tpPlatform.WaitForAlert("Checking for updates is not supported on this platform.");
+                Environment.SetEnvironmentVariable("EXISTCO_UPDATE_SERVER", strServer);
+                File.WriteAllText(strServer, Xamarin.Essentials.AppInfo.VersionString);
+                tpPlatform.CurrentPage.ToolbarItems.Single(t => t.Text == "Check for Updates").Activate();
+                tpPlatform.WaitForAlert("You are already using the latest version.");
 
                 int intClosed = TestPlatform.CloseAppCalls;
                 tpPlatform.CurrentPage.ToolbarItems.Single(t => t.Text == "Exit").Activate();
                 tpPlatform.WaitForAlert("Are you sure you wish to exit the app.");
                 TestPlatform.WaitUntil(() => TestPlatform.CloseAppCalls == intClosed + 1);
+
+                File.WriteAllText(strServer, "1.0.100");
+                tpPlatform.CurrentPage.ToolbarItems.Single(t => t.Text == "Check for Updates").Activate();
+                tpPlatform.WaitForAlert("There is an update available! Do you wish to install?");
+                TestPlatform.WaitUntil(() => tpPlatform.CurrentPage is Existco.AndroidUpdate.UpdateUIPage, "the update page");
             }
+            Environment.SetEnvironmentVariable("EXISTCO_UPDATE_SERVER", null);
+            File.Delete(strServer);
         }
 
         [Fact]

@@ -321,7 +321,7 @@ namespace SOLMEREX.Tests
             string[] arrLabels = { "Passed", "Grade", "Count", "Trays", "Cost", "Temp", "Weight", "Note", "Comments", "Product", "Made", "Checked", "Start", "Sign", "Report", "Site" };
             Dictionary<string, Guid> dicFields = arrLabels.ToDictionary(s => s, s => Guid.NewGuid());
             string F(string strLabel, ComponentTypeEnum ctType, Type tType, string strSet = null) => Field(gForm, dicFields[strLabel], strLabel, ctType, tType, strSet);
-            string strFile = Path.Combine(Path.GetTempPath(), "solmerex-report-" + Guid.NewGuid().ToString("N") + ".pdf");
+            string strFile = Path.Combine(Directory.CreateTempSubdirectory("solmerex-").FullName, "report.pdf");
             File.WriteAllText(strFile, "lab report");
             using (TestServer tsServer = new TestServer())
             using (TestPlatform tpPlatform = new TestPlatform())
@@ -356,11 +356,9 @@ namespace SOLMEREX.Tests
                 Control<DateAndTimePicker>(gTable, "Checked").TimePicker.Time = new TimeSpan(8, 30, 0);
                 Control<TimePicker>(gTable, "Start").Time = new TimeSpan(6, 15, 0);
                 Control<SignPad>(gTable, "Sign").SendStroke(new[] { new Point(1, 2), new Point(3, 4) });
-                // what the device's file picker hands the picker when report.pdf is picked
-                MultiFilePicker.PickedFile pfReport = new MultiFilePicker.PickedFile("report.pdf", Guid.NewGuid(), strFile);
-                using (Stream sPicked = File.OpenRead(strFile))
-                    pfReport.SaveFileData(sPicked).Wait();
-                Control<MultiFilePicker>(gTable, "Report").Files.Add(pfReport);
+                Xamarin.Essentials.FilePicker.PickNext(strFile);
+                Control<MultiFilePicker>(gTable, "Report").SendClicked();
+                TestPlatform.WaitUntil(() => Control<MultiFilePicker>(gTable, "Report").Text == "report.pdf", "the picked file");
                 Control<Entry>(gTable, "Site").Text = "https://example.org/lab";
                 dfgForm = SaveToMain(tpPlatform, dfgForm);
 
@@ -397,7 +395,7 @@ namespace SOLMEREX.Tests
                 TestPlatform.WaitUntil(() => spSign.Strokes.Count() == 1, "the signature's strokes");
                 Assert.Equal(new[] { new Point(1, 2), new Point(3, 4) }, spSign.Strokes.Single());
             }
-            File.Delete(strFile);
+            Directory.Delete(Path.GetDirectoryName(strFile), true);
         }
 
         [Fact]
