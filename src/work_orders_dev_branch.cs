@@ -292,24 +292,31 @@ namespace SOLMEREX.Form_Creator
 
             private async void PDFFilePicker_Clicked(object sender, EventArgs e)
             {
-                IEnumerable<FileResult> ieFiles = await FilePicker.PickMultipleAsync(FileOptions);
-                if (ieFiles != null)
+                try
                 {
-                    Text = "Loading Files...";
-                    try
+                    IEnumerable<FileResult> ieFiles = await FilePicker.PickMultipleAsync(FileOptions);
+                    if (ieFiles != null)
                     {
-                        Files.Clear();
-                        foreach (FileResult frFile in ieFiles)
+                        Text = "Loading Files...";
+                        try
                         {
-                            PickedFile pfFile = new PickedFile(frFile.FileName, Guid.NewGuid(), frFile.FullPath);
-                            await pfFile.SaveFileData(await frFile.OpenReadAsync());
-                            Files.Add(pfFile);
+                            Files.Clear();
+                            foreach (FileResult frFile in ieFiles)
+                            {
+                                PickedFile pfFile = new PickedFile(frFile.FileName, Guid.NewGuid(), frFile.FullPath);
+                                await pfFile.SaveFileData(await frFile.OpenReadAsync());
+                                Files.Add(pfFile);
+                            }
+                        }
+                        finally
+                        {
+                            SetButtonText();
                         }
                     }
-                    finally
-                    {
-                        SetButtonText();
-                    }
+                }
+                catch (Exception ex)
+                {
+                    DebugLog.ManageExceptions(ex);
                 }
             }
 
@@ -403,7 +410,7 @@ namespace SOLMEREX.Form_Creator
 
         public class CustomWebView : WebView
         {
-            public static readonly BindableProperty UriProperty = BindableProperty.Create("Uri", typeof(string), typeof(CustomWebView), null, BindingMode.OneWay);
+            public static readonly BindableProperty UriProperty = BindableProperty.Create("Uri", typeof(string), typeof(CustomWebView), null, BindingMode.OneWay, propertyChanged: (b, o, n) => ((CustomWebView)b).Source = (string)n);
 
             public CustomWebView()
             {
@@ -412,11 +419,7 @@ namespace SOLMEREX.Form_Creator
             public string Uri
             {
                 get { return (string)GetValue(UriProperty); }
-                set
-                {
-                    SetValue(UriProperty, value);
-                    Source = value;
-                }
+                set { SetValue(UriProperty, value); }
             }
         }
 
@@ -504,6 +507,20 @@ namespace SOLMEREX.Form_Creator
             private Label m_lLabel;
             private DatePicker m_dpDatePicker;
             private TimePicker m_tpTimePicker;
+
+            public DateTimePicker()
+            {
+                m_lLabel = new Label();
+                m_dpDatePicker = new DatePicker { IsVisible = false };
+                m_tpTimePicker = new TimePicker { IsVisible = false };
+                m_dpDatePicker.SetBinding(DatePicker.DateProperty, new Binding("DateTime", BindingMode.OneWay, source: this));
+                m_tpTimePicker.SetBinding(TimePicker.TimeProperty, new Binding("DateTime.TimeOfDay", BindingMode.OneWay, source: this));
+                m_lLabel.GestureRecognizers.Add(new TapGestureRecognizer() { Command = new Command(FocusDatePicker) });
+                m_dpDatePicker.Unfocused += DatePicker_Unfocused;
+                m_tpTimePicker.Unfocused += TimePicker_Unfocused;
+                m_tpTimePicker.Unfocused += Picker_Unfocused;
+                Content = new StackLayout { Children = { m_lLabel, m_dpDatePicker, m_tpTimePicker } };
+            }
 
             private TimeSpan m_tsTime
             {
@@ -618,8 +635,15 @@ namespace SOLMEREX.Form_Creator
 
             private async Task OpenFile(string strPath)
             {
-                OpenFileRequest ofRequest = new OpenFileRequest() { File = new ReadOnlyFile(strPath) };
-                await Launcher.OpenAsync(ofRequest);
+                try
+                {
+                    OpenFileRequest ofRequest = new OpenFileRequest() { File = new ReadOnlyFile(strPath) };
+                    await Launcher.OpenAsync(ofRequest);
+                }
+                catch (Exception ex)
+                {
+                    DebugLog.ManageExceptions(ex);
+                }
             }
         }
 

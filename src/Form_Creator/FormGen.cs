@@ -701,7 +701,7 @@ namespace SOLMEREX.Form_Creator
                 Margin = fgAttribute.ComponentMargin
             };
 
-            cbBoolean.SetBinding(CheckBox.IsCheckedProperty, bBinding);
+            cbBoolean.SetBinding(SfCheckBox.IsCheckedProperty, bBinding);
 
             Grid gGrid = new Grid { Padding = new Thickness(5, 5, 5, 5) };
             gGrid.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
@@ -1149,6 +1149,20 @@ namespace SOLMEREX.Form_Creator
             private TimePicker m_tpTimePicker;
 
             public static readonly BindableProperty DateTimeProperty = BindableProperty.Create("DateTime", typeof(DateTime), typeof(DateTimePicker), DateTime.Now, BindingMode.TwoWay, propertyChanged: DTPropertyChanged);
+
+            public DateTimePicker()
+            {
+                m_eEntry = new Entry();
+                m_dpDatePicker = new DatePicker { IsVisible = false };
+                m_tpTimePicker = new TimePicker { IsVisible = false };
+                m_dpDatePicker.SetBinding(DatePicker.DateProperty, new Binding("DateTime", BindingMode.OneWay, source: this));
+                m_tpTimePicker.SetBinding(TimePicker.TimeProperty, new Binding("DateTime.TimeOfDay", BindingMode.OneWay, source: this));
+                m_eEntry.Focused += OnEntryFocused;
+                m_dpDatePicker.Unfocused += OnDateChosen;
+                m_tpTimePicker.Unfocused += OnTimeChosen;
+                m_tpTimePicker.Unfocused += OnRefreshEntry;
+                Content = new StackLayout { Children = { m_eEntry, m_dpDatePicker, m_tpTimePicker } };
+            }
             
             public string StringFormat { get; set;}
 
@@ -1308,12 +1322,19 @@ namespace SOLMEREX.Form_Creator
 
             private async void PDFFilePicker_Clicked(object sender, EventArgs e)
             {
-                FileResult frFile = await FilePicker.PickAsync(FileOptions);
-                if (frFile != null)
+                try
                 {
-                    Text = frFile.FileName;
+                    FileResult frFile = await FilePicker.PickAsync(FileOptions);
+                    if (frFile != null)
+                    {
+                        Text = frFile.FileName;
 
-                    await SetFileData(await frFile.OpenReadAsync());
+                        await SetFileData(await frFile.OpenReadAsync());
+                    }
+                }
+                catch (Exception ex)
+                {
+                    ErrorLogging.LogError(nameof(PDFFilePicker_Clicked), ex.Message);
                 }
             }
 
@@ -1429,9 +1450,7 @@ namespace SOLMEREX.Form_Creator
                 gHeader.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
                 DataTemplate dtHead;
 
-                View vListItem = null;
-                Grid gItems = new Grid();
-                gItems.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
+                List<KeyValuePair<ListGeneratorAttribute, string>> lstItems = new List<KeyValuePair<ListGeneratorAttribute, string>>();
                 DataTemplate dtBody;
 
                 PropertyInfo[] pProperties = SourceObject.GetType().GetProperties();
@@ -1453,10 +1472,7 @@ namespace SOLMEREX.Form_Creator
                                 Grid.SetColumn(vListHeader, intColumn);
                                 gHeader.Children.Add(vListHeader);
 
-                                gItems.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Star });
-                                vListItem = CreateListComponent(atr, prop.Name);
-                                Grid.SetColumn(vListItem, intColumn);
-                                gItems.Children.Add(vListItem);
+                                lstItems.Add(new KeyValuePair<ListGeneratorAttribute, string>(atr, prop.Name));
 
                                 intColumn++;
                             }
@@ -1466,7 +1482,19 @@ namespace SOLMEREX.Form_Creator
 
 
                 dtHead = new DataTemplate(() => {return gHeader;});
-                dtBody = new DataTemplate(() => {return gItems;});
+                dtBody = new DataTemplate(() => {
+                    //each item gets its own row view
+                    Grid gItems = new Grid();
+                    gItems.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
+                    for (int intItem = 0; intItem < lstItems.Count; intItem++)
+                    {
+                        gItems.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Star });
+                        View vListItem = CreateListComponent(lstItems[intItem].Key, lstItems[intItem].Value);
+                        Grid.SetColumn(vListItem, intItem);
+                        gItems.Children.Add(vListItem);
+                    }
+                    return gItems;
+                });
 
                 ListView.ItemsSource = List;
                 ListView.HeaderTemplate = dtHead;
@@ -1708,7 +1736,7 @@ namespace SOLMEREX.Form_Creator
             {
                 intRowsAffected = await m_sacSqLiteConnection.InsertOrReplaceAsync(SourceObject);
 
-                if (intRowsAffected > 0)
+                if (intRowsAffected > 0 && !List.Contains(SourceObject))
                     List.Add(SourceObject);
 
             }
@@ -2061,7 +2089,7 @@ namespace SOLMEREX.Form_Creator
                 Margin = fgAttribute.ComponentMargin
             };
 
-            cbBoolean.SetBinding(CheckBox.IsCheckedProperty, bBinding);
+            cbBoolean.SetBinding(SfCheckBox.IsCheckedProperty, bBinding);
 
             Grid gGrid = new Grid { Padding = new Thickness(5, 5, 5, 5) };
             gGrid.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
@@ -2723,11 +2751,11 @@ namespace SOLMEREX.Form_Creator
         {
             public CustomWebView() { }
 
-            public static readonly BindableProperty UriProperty = BindableProperty.Create("Uri", typeof(string), typeof(CustomWebView), null, BindingMode.OneWay, null, null, null, null, null);
+            public static readonly BindableProperty UriProperty = BindableProperty.Create("Uri", typeof(string), typeof(CustomWebView), null, BindingMode.OneWay, null, (b, o, n) => ((CustomWebView)b).Source = (string)n, null, null, null);
             public string Uri
             {
                 get { return (string)GetValue(UriProperty); }
-                set { SetValue(UriProperty, value); Source = value; }
+                set { SetValue(UriProperty, value); }
             }
         }
 

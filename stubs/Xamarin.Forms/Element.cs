@@ -195,6 +195,10 @@ namespace Xamarin.Forms
             return true;
         }
 
+        // Raised by the device as the user moves between controls and closes its pickers: nothing here raises them.
+        public event EventHandler<FocusEventArgs> Focused;
+        public event EventHandler<FocusEventArgs> Unfocused;
+
         // An implicit style (keyed by its target type) applies when the element joins a tree.
         protected override void OnParentSet()
         {

@@ -13,7 +13,7 @@ namespace SOLMEREX.Extensions
 
             foreach (PropertyInfo field in fields)
             {
-                field.SetValue(oObject, drRow[field.Name]);
+                field.SetValue(oObject, drRow[field.Name] == DBNull.Value ? null : drRow[field.Name]);
             }
         }
     }

@@ -28,7 +28,7 @@ namespace SOLMEREX.Helpers
                     {
                         DateTime start = DateTime.Now;
 
-                        Event?.Invoke(this, EventArgs.Empty);
+                        try { Event?.Invoke(this, EventArgs.Empty); } catch (Exception ex) { Form_Creator.DynamicFormGen.DebugLog.ManageExceptions(ex); }
                         Console.WriteLine("Synchronized");
 
                         DateTime end = DateTime.Now;

@@ -25,7 +25,7 @@ namespace SOLMEREX.Models
             if (_fields.ContainsKey(binder.Name))
             {
                 var type = _fields[binder.Name].Key;
-                if (value.GetType() == type)
+                if (value == null || type.IsInstanceOfType(value))
                 {
                     _fields[binder.Name] = new KeyValuePair<Type, object>(type, value);
                     return true;

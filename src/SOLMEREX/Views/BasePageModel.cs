@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Threading.Tasks;
 using FreshMvvm;
 using Xamarin.Forms;
@@ -631,7 +632,7 @@ namespace SOLMEREX.Views
                     if(lstDeleteIDs.Count > 0)
                         SQLServer.BulkDelete(scConnection, typeof(FormGenResultHeader).Name, nameof(FormGenResultHeader.ResultHeaderID), lstDeleteIDs);
 
-                    await sacConnect.ExecuteAsync("UPDATE " + typeof(FormGenResultHeader).Name + " SET Uploaded = 1");
+                    await sacConnect.RunInTransactionAsync(sctConnect => lstResultHeaders.ForEach(fgrhHeader => sctConnect.Execute("UPDATE " + typeof(FormGenResultHeader).Name + " SET Uploaded = 1 WHERE ResultHeaderID = ?", fgrhHeader.ResultHeaderID)));
                 }
             }
             catch (Exception e)
@@ -695,7 +696,7 @@ namespace SOLMEREX.Views
                     if (lstDeleteIDs.Count > 0)
                         SQLServer.BulkDelete(scConnection, typeof(FormGenResult).Name, nameof(FormGenResult.ResultID), lstDeleteIDs);
 
-                    await sacConnect.ExecuteAsync("UPDATE " + typeof(FormGenResult).Name + " SET Uploaded = 1");
+                    await sacConnect.RunInTransactionAsync(sctConnect => lstResults.ForEach(fgrResult => sctConnect.Execute("UPDATE " + typeof(FormGenResult).Name + " SET Uploaded = 1 WHERE ResultID = ?", fgrResult.ResultID)));
                 }
             }
             catch (Exception e)
@@ -722,7 +723,7 @@ namespace SOLMEREX.Views
                 {
                     for (int intIndex = 0; intIndex < intTotalRecords; intIndex++)
                     {
-                        byte[] bytFileData = new byte[1];
+                        byte[] bytFileData = null;
                         try
                         {
                             bytFileData = File.ReadAllBytes(lstResultFiles[intIndex].ResultFilePath);
@@ -736,7 +737,7 @@ namespace SOLMEREX.Views
                         {
                             lstDeleteIDs.Add(lstResultFiles[intIndex].ResultFileID);
                         }
-                        else if (!lstResultFiles[intIndex].Uploaded)
+                        else if (!lstResultFiles[intIndex].Uploaded && bytFileData != null)
                         {
                             drRow = dtInsertResultFiles.NewRow();
                             drRow["FormID"] = lstResultFiles[intIndex].FormID;
@@ -756,7 +757,9 @@ namespace SOLMEREX.Views
                     if (lstDeleteIDs.Count > 0)
                         SQLServer.BulkDelete(scConnection, typeof(FormGenResultFiles).Name, nameof(FormGenResultFiles.ResultFileID), lstDeleteIDs);
 
-                    await sacConnect.ExecuteAsync("UPDATE " + typeof(FormGenResultFiles).Name + " SET Uploaded = 1");
+                    //files that could not be read stay to be uploaded
+                    List<Guid> lstUploadedIDs = lstDeleteIDs.Concat(dtInsertResultFiles.Rows.Cast<DataRow>().Select(drFile => (Guid)drFile["ResultFileID"])).ToList();
+                    await sacConnect.RunInTransactionAsync(sctConnect => lstUploadedIDs.ForEach(gID => sctConnect.Execute("UPDATE " + typeof(FormGenResultFiles).Name + " SET Uploaded = 1 WHERE ResultFileID = ?", gID)));
                 }
             }
             catch (Exception e)

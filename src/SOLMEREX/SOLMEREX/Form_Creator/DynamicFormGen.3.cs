@@ -58,11 +58,18 @@ namespace SOLMEREX.Form_Creator
 
             async Task OpenFile(string strPath)
             {
-                var ofRequest = new OpenFileRequest
+                try
                 {
-                    File = new ReadOnlyFile(strPath)
-                };
-                await Launcher.OpenAsync(ofRequest);
+                    var ofRequest = new OpenFileRequest
+                    {
+                        File = new ReadOnlyFile(strPath)
+                    };
+                    await Launcher.OpenAsync(ofRequest);
+                }
+                catch (Exception ex)
+                {
+                    DebugLog.ManageExceptions(ex);
+                }
             }
         }
 

@@ -580,11 +580,19 @@ namespace SOLMEREX.Form_Creator
                 {
                     return gHeader;
                 });
-                View FLabel = null;
-                Grid gItems = new Grid();
-                gItems.RowDefinitions.Add(new RowDefinition() { Height = GridLength.Auto });
+                List<FormGenField> lstItemFields = new List<FormGenField>();
                 var items = new DataTemplate(() =>
                 {
+                    //each item gets its own row view
+                    Grid gItems = new Grid();
+                    gItems.RowDefinitions.Add(new RowDefinition() { Height = GridLength.Auto });
+                    for (int iItemColumn = 0; iItemColumn < lstItemFields.Count; iItemColumn++)
+                    {
+                        gItems.ColumnDefinitions.Add(new ColumnDefinition() { Width = GridLength.Star });
+                        View FLabel = CreateListComponent(lstItemFields[iItemColumn]);
+                        Grid.SetColumn(FLabel, iItemColumn);
+                        gItems.Children.Add(FLabel);
+                    }
                     return gItems;
                 });
                 {
@@ -601,10 +609,7 @@ namespace SOLMEREX.Form_Creator
                                 Grid.SetColumn(TLabel, iColumnCount);
                                 gHeader.Children.Add(TLabel);
 
-                                gItems.ColumnDefinitions.Add(new ColumnDefinition() { Width = GridLength.Star });
-                                FLabel = CreateListComponent(rField);
-                                Grid.SetColumn(FLabel, iColumnCount);
-                                gItems.Children.Add(FLabel);
+                                lstItemFields.Add(rField);
                                 iColumnCount++;
                                 
                             }

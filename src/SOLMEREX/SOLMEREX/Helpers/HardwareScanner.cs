@@ -48,7 +48,9 @@ namespace SOLMEREX.Helpers
 			}
 			catch (Exception ex)
 			{
-				// ignore
+				// ignore, with no scanner kept
+				ms_bsBarcodeScanner?.Dispose();
+				ms_bsBarcodeScanner = null;
 			}
 
 			// Start taking barcodes

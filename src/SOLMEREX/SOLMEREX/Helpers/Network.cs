@@ -58,6 +58,7 @@ namespace SOLMEREX.Helpers
                 pinger = new Ping();
                 PingReply reply = pinger.Send(nameOrAddress);
                 returnResult.PingSeconds = (DateTime.Now - dt).TotalMilliseconds;
+                if (reply.Status != IPStatus.Success) returnResult.ErrorMessage = reply.Status.ToString();
             }
             catch (Exception ex)
             {

@@ -59,7 +59,7 @@ namespace SOLMEREX.Models
         public byte[] Signature { get; set; } = null;
 
         [FormGenerator(ComponentTypeEnum.Decimal, "Time Needed", 11, false, true, 2)]
-        [ListGenerator("Time Needed", ListItemTypeEnum.Date, true)]
+        [ListGenerator("Time Needed", ListItemTypeEnum.Label, true)]
         public decimal TimeNeeded { get; set; }
     }
 }

@@ -62,7 +62,7 @@ namespace SOLMEREX.Models
         public byte[] Signature_18 { get; set; }
 
         [FormGenerator(ComponentTypeEnum.ShortString, "Holding Time", 15), ListGenerator("Holding Time", ListItemTypeEnum.Label, true)]
-        public string HoldingTime { get { return (CCP_52C - CCP_52C).ToString(@"hh\:mm"); } }
+        public string HoldingTime { get { return (EndCCP_70C - StartCCP_70C).ToString(@"hh\:mm"); } }
 
         [FormGenerator(ComponentTypeEnum.ShortString, "Time CCP 52-12C", 16), ListGenerator("Time CCP 52-12C", ListItemTypeEnum.Label, true)]
         public string Time_CCP_52_12C { get { return (CCP_12C - CCP_52C).ToString(@"hh\:mm"); } }

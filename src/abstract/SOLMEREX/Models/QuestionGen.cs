@@ -542,6 +542,9 @@ namespace SOLMEREX.Models
                     IsEnabled = Enabled,
                     TextSize = QuestionFontSize
                 };
+                if (QuestionAnswer == null) QuestionAnswer = "";
+
+                objAutoComplete.Text = QuestionAnswer.ToString();
                 objAutoComplete.ValueChanged += SacAutoComplete_ValueChanged;
 
                 Grid grid = new Grid
@@ -791,24 +794,24 @@ namespace SOLMEREX.Models
                     //Add Section
                     Table.Root.Add(tblTableSection);
                 }
-
-                Grid grid = new Grid();
-
-                grid.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
-
-                Grid.SetRow(Table, 0);
-                grid.Children.Add(Table);
-
-                scrollView.Content = grid;
-
-                TopContentView.Content = tempTopContentView;
-
-                MiddleContentView.Content = scrollView;
-
-                // update bottom content view
-                BottomContentView.Content = grdBottomContentButtons;
-
             }
+
+            Grid grid = new Grid();
+
+            grid.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
+
+            Grid.SetRow(Table, 0);
+            grid.Children.Add(Table);
+
+            scrollView.Content = grid;
+
+            TopContentView.Content = tempTopContentView;
+
+            MiddleContentView.Content = scrollView;
+
+            // update bottom content view
+            BottomContentView.Content = grdBottomContentButtons;
+
         }
     }
 }

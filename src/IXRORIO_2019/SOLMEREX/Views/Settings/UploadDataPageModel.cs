@@ -154,7 +154,7 @@ namespace SOLMEREX.Views.Settings
                     SQLServer.BulkUpdate(scConnection, "FormGenResultHeader", "ResultHeaderID", dtUpdateResultHeaders, isIdentity: false);
                 if(lstDeleteIDs.Count > 0)
                     SQLServer.BulkDelete(scConnection, "FormGenResultHeader", "ResultHeaderID", lstDeleteIDs);
-                await sacConnect.ExecuteAsync("UPDATE FormGenResultHeader SET Uploaded = 1");
+                await sacConnect.RunInTransactionAsync(sctConnect => lstResultHeaders.ForEach(fgrhHeader => sctConnect.Execute("UPDATE FormGenResultHeader SET Uploaded = 1 WHERE ResultHeaderID = ?", fgrhHeader.ResultHeaderID)));
             }
             catch(Exception ex)
             {
@@ -210,7 +210,7 @@ namespace SOLMEREX.Views.Settings
                     SQLServer.BulkUpdate(scConnection, "FormGenResult", "ResultID", dtUpdateResults, isIdentity: false);
                 if (lstDeleteIDs.Count > 0)
                     SQLServer.BulkDelete(scConnection, "FormGenResult", "ResultID", lstDeleteIDs);
-                await sacConnect.ExecuteAsync("UPDATE FormGenResult SET Uploaded = 1");
+                await sacConnect.RunInTransactionAsync(sctConnect => lstResults.ForEach(fgrResult => sctConnect.Execute("UPDATE FormGenResult SET Uploaded = 1 WHERE ResultID = ?", fgrResult.ResultID)));
             }
             catch (Exception ex)
             {
@@ -233,14 +233,14 @@ namespace SOLMEREX.Views.Settings
 
                 for (int intTotalRecords = lstResultFiles.Count, intIndex = 0; intIndex < intTotalRecords; intIndex++)
                 {
-                    byte[] bytFileData = new byte[1];
+                    byte[] bytFileData = null;
                     try { bytFileData = File.ReadAllBytes(lstResultFiles[intIndex].ResultFilePath); } catch(Exception ex) { DebugLog.ManageExceptions(ex); }
 
                     if (lstResultFiles[intIndex].Deleted)
                     {
                         lstDeleteIDs.Add(lstResultFiles[intIndex].ResultFileID);
                     }
-                    else if (!lstResultFiles[intIndex].Uploaded)
+                    else if (!lstResultFiles[intIndex].Uploaded && bytFileData != null)
                     {
                         drRow = dtInsertResultFiles.NewRow();
                         drRow["FormID"] = lstResultFiles[intIndex].FormID;
@@ -259,7 +259,9 @@ namespace SOLMEREX.Views.Settings
                     SQLServer.BulkInsert(scConnection, "FormGenResultFiles", "ResultFileID", dtInsertResultFiles, isIdentity: true);
                 if (lstDeleteIDs.Count > 0)
                     SQLServer.BulkDelete(scConnection, "FormGenResultFiles", "ResultFileID", lstDeleteIDs);
-                await sacConnect.ExecuteAsync("UPDATE FormGenResultFiles SET Uploaded = 1");
+                //files that could not be read stay to be uploaded
+                List<Guid> lstUploadedIDs = lstDeleteIDs.Concat(dtInsertResultFiles.Rows.Cast<DataRow>().Select(drFile => (Guid)drFile["ResultFileID"])).ToList();
+                await sacConnect.RunInTransactionAsync(sctConnect => lstUploadedIDs.ForEach(gID => sctConnect.Execute("UPDATE FormGenResultFiles SET Uploaded = 1 WHERE ResultFileID = ?", gID)));
             }
             catch (Exception ex)
             {
