@@ -196,6 +196,9 @@ namespace SOLMEREX.Tests
 
                 dfgTemps.DataGrid.SendLoadMore();
                 TestPlatform.WaitUntil(() => dfgTemps.Limit == 200 && Records(dfgTemps).Count == 3, "more records");
+
+                dfgTemps.SetUpListView(tpPlatform.CurrentPage);
+                Assert.NotSame(dfgTemps.ListView.ItemTemplate.CreateContent(), dfgTemps.ListView.ItemTemplate.CreateContent());
             }
         }
 
@@ -356,6 +359,9 @@ namespace SOLMEREX.Tests
                 Control<DateAndTimePicker>(gTable, "Checked").TimePicker.Time = new TimeSpan(8, 30, 0);
                 Control<TimePicker>(gTable, "Start").Time = new TimeSpan(6, 15, 0);
                 Control<SignPad>(gTable, "Sign").SendStroke(new[] { new Point(1, 2), new Point(3, 4) });
+                Xamarin.Essentials.FilePicker.PickNext(strFile + ".gone");
+                Control<MultiFilePicker>(gTable, "Report").SendClicked();
+                Assert.Equal("FILE", Control<MultiFilePicker>(gTable, "Report").Text);
                 Xamarin.Essentials.FilePicker.PickNext(strFile);
                 Control<MultiFilePicker>(gTable, "Report").SendClicked();
                 TestPlatform.WaitUntil(() => Control<MultiFilePicker>(gTable, "Report").Text == "report.pdf", "the picked file");

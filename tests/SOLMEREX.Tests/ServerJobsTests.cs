@@ -212,12 +212,13 @@ namespace SOLMEREX.Tests
                 FormGenResultHeader fgrhChanged = new FormGenResultHeader { FormID = gForm, OperatorCode = 12, CreatedDate = m_dtCreated.AddDays(1), Uploaded = true };
                 FormGenResultHeader fgrhDeleted = new FormGenResultHeader { FormID = gForm, OperatorCode = 12, Uploaded = true, Deleted = true };
                 FormGenResult fgrNew = Result(fgrhNew, "4.5"), fgrChanged = Result(fgrhChanged, "ok"), fgrDeleted = Result(fgrhDeleted, "gone");
-                FormGenResultFiles fgrfNew = ResultFile(fgrNew, new byte[] { 1, 2, 3 });
+                FormGenResultFiles fgrfNew = ResultFile(fgrNew, new byte[] { 1, 2, 3 }), fgrfUnread = ResultFile(fgrNew, new byte[] { 4 });
+                File.Delete(fgrfUnread.ResultFilePath);
                 tsServer.Execute($"INSERT INTO FormGenResultHeader VALUES ('{fgrhChanged.ResultHeaderID}', '{gForm}', 7, '2020-01-01 00:00:00.000'), ('{fgrhDeleted.ResultHeaderID}', '{gForm}', 7, '2020-01-01 00:00:00.000');" +
                     $"INSERT INTO FormGenResult VALUES ('{fgrChanged.ResultID}', '{fgrhChanged.ResultHeaderID}', '{gForm}', '{fgrChanged.FieldID}', 'bad'), ('{fgrDeleted.ResultID}', '{fgrhDeleted.ResultHeaderID}', '{gForm}', '{fgrDeleted.FieldID}', 'gone');");
                 SetLocal(fgrhNew, fgrhChanged, fgrhDeleted);
                 SetLocal(fgrNew, fgrChanged, fgrDeleted);
-                SetLocal(fgrfNew);
+                SetLocal(fgrfNew, fgrfUnread);
                 SetLocal<FormGenForm>();
                 AppSettings.SyncActive = false;
                 AppSettings.Operator = new Operator { fldOperatorCode = 12, fldOperatorName = "Bob" };
@@ -240,7 +241,7 @@ namespace SOLMEREX.Tests
 
                 Assert.All(GetLocal<FormGenResultHeader>(), fgrhHeader => Assert.True(fgrhHeader.Uploaded));
                 Assert.All(GetLocal<FormGenResult>(), fgrResult => Assert.True(fgrResult.Uploaded));
-                Assert.True(GetLocal<FormGenResultFiles>().Single().Uploaded);
+                Assert.Equal(new[] { true, false }, new[] { fgrfNew, fgrfUnread }.Select(f => GetLocal<FormGenResultFiles>().Single(l => l.ResultFileID == f.ResultFileID).Uploaded));
                 AppSettings.Operator = null;
             }
         }
@@ -256,7 +257,9 @@ namespace SOLMEREX.Tests
                 FormGenResult fgrNew = Result(fgrhNew, "4.5");
                 SetLocal(fgrhNew);
                 SetLocal(fgrNew);
-                SetLocal(ResultFile(fgrNew, new byte[] { 9 }));
+                FormGenResultFiles fgrfUnread = ResultFile(fgrNew, new byte[] { 8 });
+                File.Delete(fgrfUnread.ResultFilePath);
+                SetLocal(ResultFile(fgrNew, new byte[] { 9 }), fgrfUnread);
                 SetLocal<FormGenForm>();
                 SetLocal(new Operator { fldOperatorCode = 12, fldOperatorName = "Bob", fldOperatorPassword = "pw" });
                 AppSettings.SyncActive = true;
@@ -274,12 +277,14 @@ namespace SOLMEREX.Tests
                     TestPlatform.WaitUntil(() => Rows(tsServer, "SELECT COUNT(*) FROM FormGenResultHeader") == "1" && Rows(tsServer, "SELECT COUNT(*) FROM FormGenResult") == "1"
                         && Rows(tsServer, "SELECT COUNT(*) FROM FormGenResultFiles") == "1", "a pass to upload");
                     TestPlatform.WaitUntil(() => GetLocal<FormGenResultHeader>().Single().Uploaded && GetLocal<FormGenResult>().Single().Uploaded
-                        && GetLocal<FormGenResultFiles>().Single().Uploaded, "the rows marked uploaded");
+                        && GetLocal<FormGenResultFiles>().Count(f => f.Uploaded) == 1, "the rows marked uploaded");
 
                     SQLiteConnection scConnect = new SQLiteConnection(MyDeclaration.SQLiteDatabase);
                     scConnect.Execute("UPDATE FormGenResultHeader SET Deleted = 1");
                     scConnect.Close();
                     TestPlatform.WaitUntil(() => Rows(tsServer, "SELECT COUNT(*) FROM FormGenResultHeader") == "0", "the next pass to delete");
+                    Assert.Equal("1", Rows(tsServer, "SELECT COUNT(*) FROM FormGenResultFiles"));
+                    Assert.False(GetLocal<FormGenResultFiles>().Single(f => f.ResultFileID == fgrfUnread.ResultFileID).Uploaded);
 
                     BackgroundTask.Instance.EndTask();
                     System.Threading.Thread.Sleep(300);

@@ -12,7 +12,9 @@ namespace SOLMEREX.Tests
         {
             int intPasses = 0;
             EventHandler ehPass = (s, e) => Interlocked.Increment(ref intPasses);
+            EventHandler ehFault = (s, e) => throw new InvalidOperationException("a handler's fault");
             BackgroundTask.Event += ehPass;
+            BackgroundTask.Event += ehFault;
             try
             {
                 BackgroundTask.Instance.SessionDuration = TimeSpan.FromMilliseconds(100);
@@ -28,6 +30,7 @@ namespace SOLMEREX.Tests
             finally
             {
                 BackgroundTask.Event -= ehPass;
+                BackgroundTask.Event -= ehFault;
             }
         }
     }
