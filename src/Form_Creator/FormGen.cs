@@ -1160,7 +1160,7 @@ namespace SOLMEREX.Form_Creator
                 m_eEntry.Focused += OnEntryFocused;
                 m_dpDatePicker.Unfocused += OnDateChosen;
                 m_tpTimePicker.Unfocused += OnTimeChosen;
-                m_tpTimePicker.Unfocused += OnRefreshEntry;
+                m_eEntry.Unfocused += OnRefreshEntry;
                 Content = new StackLayout { Children = { m_eEntry, m_dpDatePicker, m_tpTimePicker } };
             }
             
