@@ -518,7 +518,6 @@ namespace SOLMEREX.Form_Creator
                 m_lLabel.GestureRecognizers.Add(new TapGestureRecognizer() { Command = new Command(FocusDatePicker) });
                 m_dpDatePicker.Unfocused += DatePicker_Unfocused;
                 m_tpTimePicker.Unfocused += TimePicker_Unfocused;
-                m_tpTimePicker.Unfocused += Picker_Unfocused;
                 Content = new StackLayout { Children = { m_lLabel, m_dpDatePicker, m_tpTimePicker } };
             }
 
