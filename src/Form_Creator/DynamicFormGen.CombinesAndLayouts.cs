@@ -18,7 +18,7 @@ using Plugin.Settings;
 
 namespace SOLMEREX.Form_Creator
 {
-    #region Dynamic From GeneratorForm_Creator
+    #region Dynamic Form Generator
     /// <seealso cref="System.ComponentModel.INotifyPropertyChanged" />
     public partial class DynamicFormGen : INotifyPropertyChanged
     {
@@ -41,40 +41,40 @@ namespace SOLMEREX.Form_Creator
                     {
                         int iRetVal = 0;
                         int iOrigVal = Convert.ToInt32(SelectedRow[arrFields[0]]);
-                        int iMinusVal1 = Convert.ToInt32(SelectedRow[arrFields[1]]);
-                        iRetVal = iOrigVal * iMinusVal1;
+                        int iMultiplierVal = Convert.ToInt32(SelectedRow[arrFields[1]]);
+                        iRetVal = iOrigVal * iMultiplierVal;
                         return iRetVal;
                     }
                     if (tType == typeof(Int64))
                     {
                         Int64 iRetVal = 0;
                         Int64 iOrigVal = Convert.ToInt64(SelectedRow[arrFields[0]]);
-                        Int64 iMinusVal1 = Convert.ToInt64(SelectedRow[arrFields[1]]);
-                        iRetVal = iOrigVal * iMinusVal1;
+                        Int64 iMultiplierVal = Convert.ToInt64(SelectedRow[arrFields[1]]);
+                        iRetVal = iOrigVal * iMultiplierVal;
                         return iRetVal;
                     }
                     if (tType == typeof(double))
                     {
                         double iRetVal = 0;
                         double iOrigVal = Convert.ToDouble(SelectedRow[arrFields[0]]);
-                        double iMinusVal1 = Convert.ToDouble(SelectedRow[arrFields[1]]);
-                        iRetVal = iOrigVal * iMinusVal1;
+                        double iMultiplierVal = Convert.ToDouble(SelectedRow[arrFields[1]]);
+                        iRetVal = iOrigVal * iMultiplierVal;
                         return iRetVal;
                     }
                     if (tType == typeof(float))
                     {
                         float iRetVal = 0;
                         float iOrigVal = Convert.ToSingle(SelectedRow[arrFields[0]]);
-                        float iMinusVal1 = Convert.ToSingle(SelectedRow[arrFields[1]]);
-                        iRetVal = iOrigVal * iMinusVal1;
+                        float iMultiplierVal = Convert.ToSingle(SelectedRow[arrFields[1]]);
+                        iRetVal = iOrigVal * iMultiplierVal;
                         return iRetVal;
                     }
                     if (tType == typeof(decimal))
                     {
                         decimal iRetVal = new decimal();
                         decimal iOrigVal = Convert.ToDecimal(SelectedRow[arrFields[0]]);
-                        decimal iMinusVal1 = Convert.ToDecimal(SelectedRow[arrFields[1]]);
-                        iRetVal = iOrigVal * iMinusVal1;
+                        decimal iMultiplierVal = Convert.ToDecimal(SelectedRow[arrFields[1]]);
+                        iRetVal = iOrigVal * iMultiplierVal;
                         return iRetVal;
                     }
 
@@ -235,45 +235,45 @@ namespace SOLMEREX.Form_Creator
                     {
                         int iRetVal = 0;
                         int iOrigVal = Convert.ToInt32(SelectedRow[arrFields[0]]);
-                        int iMinusVal1 = Convert.ToInt32(SelectedRow[arrFields[1]]);
-                        if (iOrigVal != 0 && iMinusVal1 != 0)
-                            iRetVal = iOrigVal / iMinusVal1;
+                        int iDivisorVal = Convert.ToInt32(SelectedRow[arrFields[1]]);
+                        if (iOrigVal != 0 && iDivisorVal != 0)
+                            iRetVal = iOrigVal / iDivisorVal;
                         return iRetVal;
                     }
                     if (tType == typeof(Int64))
                     {
                         Int64 iRetVal = 0;
                         Int64 iOrigVal = Convert.ToInt64(SelectedRow[arrFields[0]]);
-                        Int64 iMinusVal1 = Convert.ToInt64(SelectedRow[arrFields[1]]);
-                        if (iOrigVal != 0 && iMinusVal1 != 0)
-                            iRetVal = iOrigVal / iMinusVal1;
+                        Int64 iDivisorVal = Convert.ToInt64(SelectedRow[arrFields[1]]);
+                        if (iOrigVal != 0 && iDivisorVal != 0)
+                            iRetVal = iOrigVal / iDivisorVal;
                         return iRetVal;
                     }
                     if (tType == typeof(double))
                     {
                         double iRetVal = 0;
                         double iOrigVal = Convert.ToDouble(SelectedRow[arrFields[0]]);
-                        double iMinusVal1 = Convert.ToDouble(SelectedRow[arrFields[1]]);
-                        if (iOrigVal != 0 && iMinusVal1 != 0)
-                            iRetVal = iOrigVal / iMinusVal1;
+                        double iDivisorVal = Convert.ToDouble(SelectedRow[arrFields[1]]);
+                        if (iOrigVal != 0 && iDivisorVal != 0)
+                            iRetVal = iOrigVal / iDivisorVal;
                         return iRetVal;
                     }
                     if (tType == typeof(float))
                     {
                         float iRetVal = 0;
                         float iOrigVal = Convert.ToSingle(SelectedRow[arrFields[0]]);
-                        float iMinusVal1 = Convert.ToSingle(SelectedRow[arrFields[1]]);
-                        if (iOrigVal != 0 && iMinusVal1 != 0)
-                            iRetVal = iOrigVal / iMinusVal1;
+                        float iDivisorVal = Convert.ToSingle(SelectedRow[arrFields[1]]);
+                        if (iOrigVal != 0 && iDivisorVal != 0)
+                            iRetVal = iOrigVal / iDivisorVal;
                         return iRetVal;
                     }
                     if (tType == typeof(decimal))
                     {
                         decimal iRetVal = new decimal();
                         decimal iOrigVal = Convert.ToDecimal(SelectedRow[arrFields[0]]);
-                        decimal iMinusVal1 = Convert.ToDecimal(SelectedRow[arrFields[1]]);
-                        if (iOrigVal != decimal.Zero && iMinusVal1 != decimal.Zero)
-                            iRetVal = iOrigVal / iMinusVal1;
+                        decimal iDivisorVal = Convert.ToDecimal(SelectedRow[arrFields[1]]);
+                        if (iOrigVal != decimal.Zero && iDivisorVal != decimal.Zero)
+                            iRetVal = iOrigVal / iDivisorVal;
                         return iRetVal;
                     }
 
@@ -332,9 +332,9 @@ namespace SOLMEREX.Form_Creator
                     {
                         if (SelectedRow[arrFields[0]] is TimeSpan && SelectedRow[arrFields[1]] is TimeSpan)
                         {
-                            var diffOfDates = (TimeSpan)SelectedRow[arrFields[0]] - (TimeSpan)SelectedRow[arrFields[1]];
-                            double hours = diffOfDates.Hours;
-                            double minutes = diffOfDates.Minutes;
+                            var diffOfTimes = (TimeSpan)SelectedRow[arrFields[0]] - (TimeSpan)SelectedRow[arrFields[1]];
+                            double hours = diffOfTimes.Hours;
+                            double minutes = diffOfTimes.Minutes;
                             return hours.ToString() + ":" + minutes.ToString("00");
                         }
                     }
@@ -371,45 +371,45 @@ namespace SOLMEREX.Form_Creator
 
                 if (fgField != null)
                 {
-                    var fgCalcFields = Fields.FirstOrDefault(c => c.DataToCombine.Contains(fgField.ColumnName) && c.IsDataCombine);
-                    if (fgCalcFields != null)
+                    var fgCalcField = Fields.FirstOrDefault(c => c.DataToCombine.Contains(fgField.ColumnName) && c.IsDataCombine);
+                    if (fgCalcField != null)
                     {
                         object objRetVal = null;
-                        if (fgCalcFields.DataCombineTypeEnum == CombineEnum.Difference)
+                        if (fgCalcField.DataCombineTypeEnum == CombineEnum.Difference)
                         {
                             if (fgField.PropertyType == typeof(DateTime))
-                                objRetVal = DifferenceDates(fgCalcFields.DataToCombine);
+                                objRetVal = DifferenceDates(fgCalcField.DataToCombine);
                             else if (fgField.PropertyType == typeof(TimeSpan))
-                                objRetVal = DifferenceTime(fgCalcFields.DataToCombine);
+                                objRetVal = DifferenceTime(fgCalcField.DataToCombine);
                             else
-                                objRetVal = DifferenceFields(fgField.PropertyType, fgCalcFields.DataToCombine);
+                                objRetVal = DifferenceFields(fgField.PropertyType, fgCalcField.DataToCombine);
                         }
-                        else if (fgCalcFields.DataCombineTypeEnum == CombineEnum.Addition)
+                        else if (fgCalcField.DataCombineTypeEnum == CombineEnum.Addition)
                         {
-                            objRetVal = SumFields(fgField.PropertyType, fgCalcFields.DataToCombine);
+                            objRetVal = SumFields(fgField.PropertyType, fgCalcField.DataToCombine);
                         }
-                        else if (fgCalcFields.DataCombineTypeEnum == CombineEnum.Division)
+                        else if (fgCalcField.DataCombineTypeEnum == CombineEnum.Division)
                         {
-                            objRetVal = DivisionFields(fgField.PropertyType, fgCalcFields.DataToCombine);
+                            objRetVal = DivisionFields(fgField.PropertyType, fgCalcField.DataToCombine);
                         }
-                        else if (fgCalcFields.DataCombineTypeEnum == CombineEnum.Multiplication)
+                        else if (fgCalcField.DataCombineTypeEnum == CombineEnum.Multiplication)
                         {
-                            objRetVal = MultiplyFields(fgField.PropertyType, fgCalcFields.DataToCombine);
+                            objRetVal = MultiplyFields(fgField.PropertyType, fgCalcField.DataToCombine);
                         }
-                        else if (fgCalcFields.DataCombineTypeEnum == CombineEnum.Subtraction)
+                        else if (fgCalcField.DataCombineTypeEnum == CombineEnum.Subtraction)
                         {
-                            objRetVal = DifferenceFields(fgField.PropertyType, fgCalcFields.DataToCombine);
+                            objRetVal = DifferenceFields(fgField.PropertyType, fgCalcField.DataToCombine);
                         }
                         if (objRetVal != null)
                         {
-                            if (fgCalcFields.EntryControl is Entry)
-                                ((Entry)fgCalcFields.EntryControl).Text = objRetVal.ToString();
-                            else if (fgCalcFields.EntryControl is SfNumericTextBox)
-                                ((SfNumericTextBox)fgCalcFields.EntryControl).Value = objRetVal;
-                            else if (fgCalcFields.EntryControl is SfNumericUpDown)
-                                ((SfNumericUpDown)fgCalcFields.EntryControl).Value = objRetVal;
-                            else if (fgCalcFields.EntryControl is Editor)
-                                ((Editor)fgCalcFields.EntryControl).Text = objRetVal.ToString();
+                            if (fgCalcField.EntryControl is Entry)
+                                ((Entry)fgCalcField.EntryControl).Text = objRetVal.ToString();
+                            else if (fgCalcField.EntryControl is SfNumericTextBox)
+                                ((SfNumericTextBox)fgCalcField.EntryControl).Value = objRetVal;
+                            else if (fgCalcField.EntryControl is SfNumericUpDown)
+                                ((SfNumericUpDown)fgCalcField.EntryControl).Value = objRetVal;
+                            else if (fgCalcField.EntryControl is Editor)
+                                ((Editor)fgCalcField.EntryControl).Text = objRetVal.ToString();
                         }
                     }
                 }
@@ -576,12 +576,12 @@ namespace SOLMEREX.Form_Creator
                 gHeader.RowDefinitions.Add(new RowDefinition() { Height = GridLength.Auto });
 
 
-                var viewCell = new DataTemplate(() =>
+                var dtHeaderTemplate = new DataTemplate(() =>
                 {
                     return gHeader;
                 });
                 List<FormGenField> lstItemFields = new List<FormGenField>();
-                var items = new DataTemplate(() =>
+                var dtItemTemplate = new DataTemplate(() =>
                 {
                     //each item gets its own row view
                     Grid gItems = new Grid();
@@ -621,8 +621,8 @@ namespace SOLMEREX.Form_Creator
                 DatabaseView = new DataView(Table); //Set Database Datatable Here
 
                 ListView.ItemsSource = DatabaseView;
-                ListView.HeaderTemplate = viewCell;       
-                ListView.ItemTemplate = items;
+                ListView.HeaderTemplate = dtHeaderTemplate;       
+                ListView.ItemTemplate = dtItemTemplate;
 
                 ListView.Margin = new Thickness(5, 5, 5, 5);
 
@@ -711,13 +711,13 @@ namespace SOLMEREX.Form_Creator
                     CanUseViewFilter = true,
                 };
 
-                GridColumn rGrid = null;
+                GridColumn gcColumn = null;
                 foreach (var rField in Fields)
                 {
                     if (rField.Visible)
                     {
-                        rGrid = CreateGridComponent(rField);
-                        DataGrid.Columns.Add(rGrid);
+                        gcColumn = CreateGridComponent(rField);
+                        DataGrid.Columns.Add(gcColumn);
                     }
                 }
 

@@ -268,7 +268,7 @@ namespace SOLMEREX.Form_Creator
                 FileOptions = pkFileOptions;
                 SetFiles(lstFiles);
                 SetButtonText();
-                Clicked += PDFFilePicker_Clicked;
+                Clicked += MultiFilePicker_Clicked;
             }
 
             private void SetFiles(List<FormGenResultFiles> lstFiles)
@@ -290,7 +290,7 @@ namespace SOLMEREX.Form_Creator
                     Text = "Multiple Files(" + Files.Count.ToString() + ")";
             }
 
-            private async void PDFFilePicker_Clicked(object sender, EventArgs e)
+            private async void MultiFilePicker_Clicked(object sender, EventArgs e)
             {
                 try
                 {

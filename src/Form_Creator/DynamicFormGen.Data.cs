@@ -294,9 +294,9 @@ namespace SOLMEREX.Form_Creator
         {
             try
             { 
-                FormGenField CalcField = this.Fields.FirstOrDefault(c => c.ColumnName == strField);
-                if (CalcField != null)
-                    CalcDataCombineField(CalcField);
+                FormGenField fgChangedField = this.Fields.FirstOrDefault(c => c.ColumnName == strField);
+                if (fgChangedField != null)
+                    CalcDataCombineField(fgChangedField);
             }
             catch (Exception ex)
             {
@@ -525,9 +525,7 @@ namespace SOLMEREX.Form_Creator
                         await m_sacSqLiteConnection.InsertAllAsync(lstFiles, true);
                     }
 
-                    View vField = fgField.EntryControl;
-
-                    if (vField is SignaturePad spPad)
+                    if (fgField.EntryControl is SignaturePad spPad)
                     {
                         fgResult.SignatureStrokes = SignaturePad.SerializeSignature(spPad.Strokes);
                     }
@@ -596,9 +594,7 @@ namespace SOLMEREX.Form_Creator
                             }
                         }
 
-                        View vField = fgField.EntryControl;
-
-                        if (vField is SignaturePad spPad)
+                        if (fgField.EntryControl is SignaturePad spPad)
                         {
                             fgResult.SignatureStrokes = SignaturePad.SerializeSignature(spPad.Strokes);
                         }

@@ -148,7 +148,7 @@ namespace SOLMEREX.Form_Creator
                 Margin = fgField.LabelMargin
             };
 
-            SignaturePad spTextBox = new SignaturePad()
+            SignaturePad spSignaturePad = new SignaturePad()
             {
                 TabIndex = intTabIndex,
                 IsTabStop = true,
@@ -156,8 +156,8 @@ namespace SOLMEREX.Form_Creator
                 IsEnabled = fgField.Enabled,
                 HeightRequest = fgField.SignatureHeight
             };
-            spTextBox.SetBinding(SignaturePad.ImageDataProperty, bBinding);
-            fgField.EntryControl = spTextBox;
+            spSignaturePad.SetBinding(SignaturePad.ImageDataProperty, bBinding);
+            fgField.EntryControl = spSignaturePad;
 
             Grid gGrid = new Grid()
             {
@@ -167,8 +167,8 @@ namespace SOLMEREX.Form_Creator
             gGrid.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
             Grid.SetRow(lLabel, 0);
             gGrid.Children.Add(lLabel);
-            Grid.SetRow(spTextBox, 1);
-            gGrid.Children.Add(spTextBox);
+            Grid.SetRow(spSignaturePad, 1);
+            gGrid.Children.Add(spSignaturePad);
 
             return gGrid;
         }
@@ -418,7 +418,6 @@ namespace SOLMEREX.Form_Creator
         }
         private Syncfusion.SfDataGrid.XForms.GridImageColumn CreateGridImageColumn(FormGenField fgField)
         {
-            Binding bBinding = new Binding(fgField.ColumnName, converter: ms_ImageConverter) { };
             Syncfusion.SfDataGrid.XForms.GridImageColumn icControl = new Syncfusion.SfDataGrid.XForms.GridImageColumn()
             {
                 HeaderText = fgField.Header,

@@ -166,7 +166,7 @@ namespace SOLMEREX.Form_Creator
                 , IsEnabled = fgField.Enabled
                 , FontSize = fgField.ComponentFontSize
                 , MaximumDecimalDigits = varLength
-                , StepValue = (double)fgField.StepValue
+                , StepValue = fgField.StepValue
             };
 
             dpNumeric.SetBinding(SfNumericUpDown.ValueProperty, bBinding);
@@ -262,7 +262,7 @@ namespace SOLMEREX.Form_Creator
                 ,IsTabStop = true
                 , Margin = fgField.ComponentMargin
                 , IsEnabled = fgField.Enabled
-                , StepValue = (double)fgField.StepValue
+                , StepValue = fgField.StepValue
             };
 
             dpDecimal.SetBinding(SfNumericUpDown.ValueProperty, bBinding);

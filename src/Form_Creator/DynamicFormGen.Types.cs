@@ -205,20 +205,15 @@ namespace SOLMEREX.Form_Creator
                 if (m_sacSqLiteConnection != null)
                 {
                     await m_sacSqLiteConnection.CreateTableAsync<DebugLog>();
-                    string strClassName = "";
-                    string strFunctionName = "";
-                    string strLineNumber = "";
-                    string strColumnNumber = "";
-                    string strStackTrace = "";
                     
                     await m_sacSqLiteConnection.InsertAsync(new DebugLog
                     {
-                        Page = strClassName,
-                        Function = strFunctionName,
+                        Page = "",
+                        Function = "",
                         Description = strDesc,
-                        StackTrace = strStackTrace,
-                        LineNumber = strLineNumber,
-                        ColumnNumber = strColumnNumber
+                        StackTrace = "",
+                        LineNumber = "",
+                        ColumnNumber = ""
                     });
                     
                 }
@@ -656,7 +651,7 @@ namespace SOLMEREX.Form_Creator
             {
                 get;
                 set;
-            } = 2;
+            } = (int)MultiSelectMode.Delimiter;
             public int SignatureHeight
             {
                 get;

@@ -44,21 +44,21 @@ namespace SOLMEREX.Form_Creator
                 Margin = fgField.LabelMargin
             };
 
-            Label lblDateTimeComponent = new Label()
+            Label lblValueComponent = new Label()
             {
                 FontSize = fgField.ComponentFontSize,
                 Margin = fgField.ComponentMargin,
             };
             
-            fgField.ViewControl = lblDateTimeComponent;
+            fgField.ViewControl = lblValueComponent;
 
             Grid MainGrid = new Grid() { Padding = new Thickness(5, 5, 5, 5) };
             MainGrid.RowDefinitions.Add(new RowDefinition() { Height = GridLength.Auto });
             MainGrid.RowDefinitions.Add(new RowDefinition() { Height = GridLength.Auto });
             Grid.SetRow(lblLabel, 0);
             MainGrid.Children.Add(lblLabel);
-            Grid.SetRow(lblDateTimeComponent, 1);
-            MainGrid.Children.Add(lblDateTimeComponent);
+            Grid.SetRow(lblValueComponent, 1);
+            MainGrid.Children.Add(lblValueComponent);
 
             return MainGrid;
         }
@@ -155,7 +155,7 @@ namespace SOLMEREX.Form_Creator
                 TabIndex = intTabIndex,
                 IsTabStop = true,
                 Margin = fgField.ComponentMargin,
-                HeightRequest = (double)fgField.SignatureHeight,
+                HeightRequest = fgField.SignatureHeight,
             };
 
             fgField.ViewControl = imgSignatureComponent;
@@ -193,7 +193,7 @@ namespace SOLMEREX.Form_Creator
                 TabIndex = intTabIndex,
                 IsTabStop = true,
                 Margin = fgField.ComponentMargin,
-                HeightRequest = (double)fgField.PDFViewerHeight,
+                HeightRequest = fgField.PDFViewerHeight,
             };
 
             fgField.ViewControl = pdfPDFViewerComponent;
@@ -224,34 +224,34 @@ namespace SOLMEREX.Form_Creator
                 FontSize = fgField.LabelFontSize,
                 Margin = fgField.LabelMargin
             };
-            var DownloadFile = new MultiFileButtons { Margin = fgField.ComponentMargin };
+            var mfbDownloadFiles = new MultiFileButtons { Margin = fgField.ComponentMargin };
 
             if (Files.ContainsKey(fgField.ColumnName))
             {
-                foreach (var FileInfo in Files[fgField.ColumnName])
+                foreach (var fgrfFile in Files[fgField.ColumnName])
                 {
-                    IconLabel Btn1 = new IconLabel(this.TabFontIconFontFamily, 0xF15C)
+                    IconLabel ilFile = new IconLabel(this.TabFontIconFontFamily, 0xF15C)
                     {
                         Margin = fgField.ComponentMargin,
                         FontSize = fgField.ComponentFontSize,
-                        FilePath = FileInfo.ResultFilePath,
-                        FileName = FileInfo.ResultFileName,
+                        FilePath = fgrfFile.ResultFilePath,
+                        FileName = fgrfFile.ResultFileName,
                     };
-                    DownloadFile.Add(Btn1);
+                    mfbDownloadFiles.Add(ilFile);
                 }
             }
             else
             {
-                IconLabel Btn1 = new IconLabel(this.TabFontIconFontFamily, 0xF15C)
+                IconLabel ilFile = new IconLabel(this.TabFontIconFontFamily, 0xF15C)
                 {
                     Margin = fgField.ComponentMargin,
                     FontSize = fgField.ComponentFontSize,
                     FilePath = this.FilePath,
                     FileName = "No File",
                 };
-                DownloadFile.Add(Btn1);
+                mfbDownloadFiles.Add(ilFile);
             }
-            fgField.ViewControl = DownloadFile;
+            fgField.ViewControl = mfbDownloadFiles;
 
 
             Grid MainGrid = new Grid() { Padding = new Thickness(5, 5, 5, 5) };
@@ -259,8 +259,8 @@ namespace SOLMEREX.Form_Creator
             MainGrid.RowDefinitions.Add(new RowDefinition() { Height = GridLength.Auto });
             Grid.SetRow(lblLabel, 0);
             MainGrid.Children.Add(lblLabel);
-            Grid.SetRow(DownloadFile, 1);
-            MainGrid.Children.Add(DownloadFile);
+            Grid.SetRow(mfbDownloadFiles, 1);
+            MainGrid.Children.Add(mfbDownloadFiles);
 
             return MainGrid;
         }
@@ -328,7 +328,7 @@ namespace SOLMEREX.Form_Creator
                 }
                 bButton.WidthRequest = 80;
                 bButton.HeightRequest = 80;
-                bButton.CornerRadius = (float)bButton.WidthRequest / 2;
+                bButton.CornerRadius = bButton.WidthRequest / 2;
             }
             catch (Exception exc)
             {

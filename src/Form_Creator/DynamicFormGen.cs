@@ -243,8 +243,7 @@ namespace SOLMEREX.Form_Creator
                 bool blnResult;
                 if (bool.TryParse(strValue, out blnResult))
                 {
-                    string strValue1 = (blnResult == true ? "1" : "0");
-                    strQuery = "[" + strColumn + "]" + " = " + strValue1;
+                    strQuery = "[" + strColumn + "]" + " = " + (blnResult == true ? "1" : "0");
                 }
             }
             else if (tType == typeof(int))
@@ -576,10 +575,7 @@ namespace SOLMEREX.Form_Creator
                                         DateAndTimePicker datDateTimePicker = fgField.EntryControl as DateAndTimePicker;
                                         if (datDateTimePicker != null)
                                         {
-                                            DateTime dtDate = DateTime.Now;
-
-                                            dtDate = datDateTimePicker.DatePicker.Date + datDateTimePicker.TimePicker.Time;
-                                            SelectedRow[fgField.ColumnName] = dtDate;
+                                            SelectedRow[fgField.ColumnName] = datDateTimePicker.DatePicker.Date + datDateTimePicker.TimePicker.Time;
                                         }
                                     }
                                 }

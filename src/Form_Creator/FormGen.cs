@@ -1365,7 +1365,7 @@ namespace SOLMEREX.Form_Creator
                 Margin = fgAttribute.LabelMargin
             };
 
-            PDFFilePicker pVendorPackingSlip = new PDFFilePicker(FilePickerFileType.Pdf)
+            PDFFilePicker pPDFPicker = new PDFFilePicker(FilePickerFileType.Pdf)
             {
                 TabIndex = intTabIndex,
                 IsTabStop = true,
@@ -1375,7 +1375,7 @@ namespace SOLMEREX.Form_Creator
                 Text = "PDF"
             };
 
-            pVendorPackingSlip.SetBinding(PDFFilePicker.FileDataProperty, bBinding);
+            pPDFPicker.SetBinding(PDFFilePicker.FileDataProperty, bBinding);
 
             Grid gGrid = new Grid
             {
@@ -1387,8 +1387,8 @@ namespace SOLMEREX.Form_Creator
             Grid.SetRow(lLabel, 0);
             gGrid.Children.Add(lLabel);
 
-            Grid.SetRow(pVendorPackingSlip, 1);
-            gGrid.Children.Add(pVendorPackingSlip);
+            Grid.SetRow(pPDFPicker, 1);
+            gGrid.Children.Add(pPDFPicker);
 
             return gGrid;
         }
@@ -1697,9 +1697,7 @@ namespace SOLMEREX.Form_Creator
 
         private string GetSelectStatement(string strTable, string strField)
         {
-            string strSelect = "SELECT " + strField + " FROM " + strTable;
-
-            return strSelect;
+            return "SELECT " + strField + " FROM " + strTable;
         }
 
         private void InitialiseSQLite()
@@ -2761,7 +2759,7 @@ namespace SOLMEREX.Form_Creator
 
         public class PDFViewer : SfPdfViewer
         {
-            public static readonly BindableProperty PDFDataProperty = BindableProperty.Create("PDFData", typeof(byte[]), typeof(PDFViewer), null, BindingMode.TwoWay, null, new BindableProperty.BindingPropertyChangedDelegate(OnPDFDataChanged), null, null, null);
+            public static readonly BindableProperty PDFDataProperty = BindableProperty.Create("PDFData", typeof(byte[]), typeof(PDFViewer), null, BindingMode.TwoWay, null, OnPDFDataChanged, null, null, null);
 
             private MemoryStream m_msPdfDocument;
 
@@ -2784,18 +2782,18 @@ namespace SOLMEREX.Form_Creator
 
             private static void OnPDFDataChanged(BindableObject bindable, object oldValue, object newValue)
             {
-                var btnReloadCommand = bindable as PDFViewer;
-                if (btnReloadCommand is PDFViewer && newValue is byte[] bytes)
+                var viewer = bindable as PDFViewer;
+                if (viewer is PDFViewer && newValue is byte[] bytes)
                 {
-                    if (btnReloadCommand.m_msPdfDocument != null)
+                    if (viewer.m_msPdfDocument != null)
                     {
-                        btnReloadCommand.m_msPdfDocument.Dispose();
-                        btnReloadCommand.m_msPdfDocument = null;
+                        viewer.m_msPdfDocument.Dispose();
+                        viewer.m_msPdfDocument = null;
                     }
                     if (bytes != null)
-                        btnReloadCommand.m_msPdfDocument = new MemoryStream(bytes);
+                        viewer.m_msPdfDocument = new MemoryStream(bytes);
 
-                    btnReloadCommand.LoadDocument(btnReloadCommand.m_msPdfDocument);
+                    viewer.LoadDocument(viewer.m_msPdfDocument);
                 }
             }
 

@@ -7,7 +7,7 @@ namespace SOLMEREX.Models
     /// <summary>
     /// A form for recording temperatures inside cool rooms and freezers.
     /// </summary>
-    [FormDetails("CoolRoom", "Coolroom Temp Form", "Cool Room", "temperature-low", (char)0xf76b)]
+    [FormDetails("CoolRoom", "Coolroom Temp Form", "Cool Room", "temperature-low", 0xf76b)]
     public class CoolRoom
     {
         /// <summary>

@@ -7,7 +7,7 @@ namespace SOLMEREX.Models
     /// <summary>
     /// The form required to view the HACCP Manual document.
     /// </summary>
-    [FormDetails("HACCPManual", "HACCP Manual Form", "HACCP Manual", "book-open",(char) 0xf518)]
+    [FormDetails("HACCPManual", "HACCP Manual Form", "HACCP Manual", "book-open",0xf518)]
     public class HACCPManual
     {
         /// <summary>

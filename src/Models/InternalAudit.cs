@@ -7,7 +7,7 @@ namespace SOLMEREX.Models
     /// <summary>
     /// A form for carrying out an internal audit of the premises.
     /// </summary>
-    [FormDetails("InternalAudit", "Internal Audit Form", "Internal Audit", "clipboard-list", (char) 0xf46d)]
+    [FormDetails("InternalAudit", "Internal Audit Form", "Internal Audit", "clipboard-list", 0xf46d)]
     public class InternalAudit
     {
         /// <summary>

@@ -7,7 +7,7 @@ namespace SOLMEREX.Models
     /// <summary>
     /// A form for recording the results of a listeria swab test.
     /// </summary>
-    [FormDetails("ListeriaSwab", "Listeria Swab Form", "Listeria Swab", "vial", (char) 0xf492)]
+    [FormDetails("ListeriaSwab", "Listeria Swab Form", "Listeria Swab", "vial", 0xf492)]
     public class ListeriaSwab
     {
         /// <summary>

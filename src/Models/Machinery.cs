@@ -4,7 +4,7 @@ using SQLite;
 
 namespace SOLMEREX.Models
 {
-    [FormDetails("Machinery", "Machinery Form", "Machinery", "list", (char) 0xf03a)]
+    [FormDetails("Machinery", "Machinery Form", "Machinery", "list", 0xf03a)]
     public class Machinery
     {
         [PrimaryKey]

@@ -7,7 +7,7 @@ namespace SOLMEREX.Models
     /// <summary>
     /// A form for inputting the results of a micro test.
     /// </summary>
-    [FormDetails("MicroTesting", "Product Micro Testing Form", "Micro Testing", "vial", (char) 0xf492)]
+    [FormDetails("MicroTesting", "Product Micro Testing Form", "Micro Testing", "vial", 0xf492)]
     public class MicroTesting
     {
         /// <summary>
