@@ -17,10 +17,10 @@ namespace SOLMEREX
             MainPage = new MainPage();
             FreshPageModelResolver.PageModelMapper = new MyFreshPageModelMapper();
 
-            var basiceNavigationContainer = FreshPageModelResolver.ResolvePageModel<LoginPageModel>();
-            var mm = FreshPageModelResolver.ResolvePageModel<MainPageModel>();
-            var container = new FreshNavigationContainer(basiceNavigationContainer, "LoginContainer");
-            var mainContainer = new FreshNavigationContainer(mm, "MainContainer");     
+            var loginPage = FreshPageModelResolver.ResolvePageModel<LoginPageModel>();
+            var mainPage = FreshPageModelResolver.ResolvePageModel<MainPageModel>();
+            var container = new FreshNavigationContainer(loginPage, MyNavigationContainerNames.LoginContainer);
+            var mainContainer = new FreshNavigationContainer(mainPage, MyNavigationContainerNames.MainContainer);     
 
             if ((LicensingData.Licensing.LicenseState == Existco.Licensing.LicenseStatus.Unhandled) || (LicensingData.Licensing.LicenseState == Existco.Licensing.LicenseStatus.Licensed))
             {

@@ -26,7 +26,7 @@ namespace SOLMEREX.Controls
 
             this.BackgroundColor = Color.Transparent;
             this.TextColor = Color.Black;
-            this.FontSize = Device.GetNamedSize(NamedSize.Medium, (View)this);
+            this.FontSize = Device.GetNamedSize(NamedSize.Medium, this);
 
             // Default menu icon. Font Awesome 5
             IconUnicode = 0xf0c9;

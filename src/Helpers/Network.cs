@@ -10,7 +10,7 @@ namespace SOLMEREX.Helpers
     {
         public class NetworkResult
         {
-            public double PingSeconds { get; set; } = 0;
+            public double PingMilliseconds { get; set; } = 0;
             public string ErrorMessage { get; set; } = "None";
         }
 
@@ -30,12 +30,12 @@ namespace SOLMEREX.Helpers
                 {
                     conn.Open();
                     conn.Close();
-                    returnResult.PingSeconds = (DateTime.Now - dt).TotalMilliseconds;
+                    returnResult.PingMilliseconds = (DateTime.Now - dt).TotalMilliseconds;
                 }
             }
             catch (Exception ex)
             {
-                returnResult.PingSeconds = (DateTime.Now - dt).TotalMilliseconds;
+                returnResult.PingMilliseconds = (DateTime.Now - dt).TotalMilliseconds;
                 returnResult.ErrorMessage = ex.Message;
             }
 
@@ -57,12 +57,12 @@ namespace SOLMEREX.Helpers
             {
                 pinger = new Ping();
                 PingReply reply = pinger.Send(nameOrAddress);
-                returnResult.PingSeconds = (DateTime.Now - dt).TotalMilliseconds;
+                returnResult.PingMilliseconds = (DateTime.Now - dt).TotalMilliseconds;
                 if (reply.Status != IPStatus.Success) returnResult.ErrorMessage = reply.Status.ToString();
             }
             catch (Exception ex)
             {
-                returnResult.PingSeconds = (DateTime.Now - dt).TotalMilliseconds;
+                returnResult.PingMilliseconds = (DateTime.Now - dt).TotalMilliseconds;
                 returnResult.ErrorMessage = ex.Message;
             }
             finally

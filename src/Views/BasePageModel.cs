@@ -465,7 +465,7 @@ namespace SOLMEREX.Views
                 if (blnAccepted)
                 {
                     AppSettings.Operator = null;
-                    CoreMethods.SwitchOutRootNavigation("LoginContainer");
+                    CoreMethods.SwitchOutRootNavigation(MyNavigationContainerNames.LoginContainer);
                 }
             }
             catch (Exception e)
@@ -510,13 +510,13 @@ namespace SOLMEREX.Views
                 {
                     if (Device.OS == TargetPlatform.Android)
                     {
-                        IAndroidMethods IAndroidMethods = DependencyService.Get<IAndroidMethods>();
-                        IAndroidMethods.CloseApp();
+                        IAndroidMethods iAndroidMethods = DependencyService.Get<IAndroidMethods>();
+                        iAndroidMethods.CloseApp();
                     }
                     else if (Device.OS == TargetPlatform.Windows)
                     {
-                        IWindowsMethods IWindowsMethods = DependencyService.Get<IWindowsMethods>();
-                        IWindowsMethods.CloseApp();
+                        IWindowsMethods iWindowsMethods = DependencyService.Get<IWindowsMethods>();
+                        iWindowsMethods.CloseApp();
                     }
                 }
             }
@@ -787,7 +787,7 @@ namespace SOLMEREX.Views
                     sacConnect.CreateTableAsync<FormGenResult>().Wait();
                     sacConnect.CreateTableAsync<FormGenResultFiles>().Wait();
 
-                    //get the fields and their details from SQL and store them in the sacConnectSQLLite database
+                    //get the fields and their details from SQL and store them in the SQLite database
                     sacConnect.CreateTableAsync<FormGenField>().Wait();
                     await DownloadFields(sacConnect, scConnection);
 

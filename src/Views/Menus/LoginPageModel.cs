@@ -98,7 +98,7 @@ namespace SOLMEREX.Views.Menus
                         if (OperatorPassword == objOperator.fldOperatorPassword)
                         {
                             AppSettings.Operator = objOperator;
-                            CoreMethods.SwitchOutRootNavigation("MainContainer");
+                            CoreMethods.SwitchOutRootNavigation(MyNavigationContainerNames.MainContainer);
                         }
                         else
                         {

@@ -250,7 +250,7 @@ namespace SOLMEREX.Views.Settings
             try
             {
                 Network.NetworkResult nrResult = Network.TestSQLConnection(AppSettings.SQLConnectionString);
-                await CoreMethods.DisplayAlert("Test", "Time: " + nrResult.PingSeconds.ToString() + " ms" + "\nError: " + nrResult.ErrorMessage, "Ok");
+                await CoreMethods.DisplayAlert("Test", "Time: " + nrResult.PingMilliseconds.ToString() + " ms" + "\nError: " + nrResult.ErrorMessage, "Ok");
 
             }
             catch (Exception ex)
@@ -272,7 +272,7 @@ namespace SOLMEREX.Views.Settings
             try
             {
                 Network.NetworkResult nrResult = Network.TestPingHost(IPAddress);
-                await CoreMethods.DisplayAlert("Test", "Time: " + nrResult.PingSeconds.ToString() + " ms" + "\nError: " + nrResult.ErrorMessage, "Ok");
+                await CoreMethods.DisplayAlert("Test", "Time: " + nrResult.PingMilliseconds.ToString() + " ms" + "\nError: " + nrResult.ErrorMessage, "Ok");
             }
             catch (Exception ex)
             {
