@@ -24,9 +24,9 @@ using SignPad = SOLMEREX.Form_Creator.DynamicFormGen.SignaturePad;
 
 namespace SOLMEREX.Tests
 {
-    // The form jobs (main screen, new record, view/edit/delete, barcode) and the rules they rest on, with
+    // The form screens (main screen, new record, view/edit/delete, barcode) and the rules they rest on, with
     // forms and fields defined on the SQL Server stand-in, synced and downloaded through the app's own pages.
-    public class FormJobsTests
+    public class FormTests
     {
         private static int ms_intOrder;
 

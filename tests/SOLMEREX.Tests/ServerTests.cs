@@ -17,9 +17,9 @@ using static SOLMEREX.Form_Creator.DynamicFormGen;
 
 namespace SOLMEREX.Tests
 {
-    // The jobs that talk to the SQL Server (Settings, Download Data, Sync Forms, Sync Data, background sync),
+    // What talks to the SQL Server (Settings, Download Data, Sync Forms, Sync Data, background sync),
     // through the page models, against the stand-in with the rows each test puts in it.
-    public class ServerJobsTests
+    public class ServerTests
     {
         private static readonly DateTime m_dtCreated = new DateTime(2024, 5, 6, 7, 8, 9);
 

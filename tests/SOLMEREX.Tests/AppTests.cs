@@ -18,7 +18,7 @@ using static SOLMEREX.Form_Creator.DynamicFormGen;
 
 namespace SOLMEREX.Tests
 {
-    public class AppJobsTests
+    public class AppTests
     {
         private static void SetOperators(params Operator[] arrOperators)
         {
