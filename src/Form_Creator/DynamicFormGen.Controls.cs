@@ -101,7 +101,7 @@ namespace SOLMEREX.Form_Creator
             {
                 try
                 {
-                    Stream sStream = await GetImageStreamAsync(global::SignaturePad.Forms.SignatureImageFormat.Png, true, true);
+                    using Stream sStream = await GetImageStreamAsync(global::SignaturePad.Forms.SignatureImageFormat.Png, true, true);
                     if (sStream == null)
                         ImageData = null;
                     else
@@ -222,7 +222,8 @@ namespace SOLMEREX.Form_Creator
                         FileName = frFile.FileName;
                         FileType = Path.GetExtension(FileName);
                         FilePath = frFile.FullPath;
-                        await SaveFileData(await frFile.OpenReadAsync());
+                        using (Stream sFile = await frFile.OpenReadAsync())
+                            await SaveFileData(sFile);
                         Text = FileName;
                     }
                 }
@@ -304,7 +305,8 @@ namespace SOLMEREX.Form_Creator
                             foreach (FileResult frFile in ieFiles)
                             {
                                 PickedFile pfFile = new PickedFile(frFile.FileName, Guid.NewGuid(), frFile.FullPath);
-                                await pfFile.SaveFileData(await frFile.OpenReadAsync());
+                                using (Stream sFile = await frFile.OpenReadAsync())
+                                    await pfFile.SaveFileData(sFile);
                                 Files.Add(pfFile);
                             }
                         }

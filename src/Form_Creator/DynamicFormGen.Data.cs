@@ -91,7 +91,7 @@ namespace SOLMEREX.Form_Creator
 
         public void SetupDataTable()
         {
-            if (this.Table.TableName != String.Empty) this.Table.TableName = this.Form.FormName;
+            if (this.Table.TableName == String.Empty) this.Table.TableName = this.Form.FormName;
             if (!this.Table.Columns.Contains("ID")) this.Table.Columns.Add(new DataColumn("ID", typeof(Guid)) { AllowDBNull = true });
 
             foreach (FormGenField fgField in this.Fields)

@@ -980,9 +980,9 @@ namespace SOLMEREX.Form_Creator
                         }
                     }
                 }
-                catch (Exception)
+                catch (Exception ex)
                 {
-
+                    DebugLog.ManageExceptions(ex);
                 }
 
                 return fs;
@@ -1018,9 +1018,9 @@ namespace SOLMEREX.Form_Creator
                         }
                     }
                 }
-                catch (Exception)
+                catch (Exception ex)
                 {
-
+                    DebugLog.ManageExceptions(ex);
                 }
                 fs.Dispose();
 
@@ -1062,9 +1062,9 @@ namespace SOLMEREX.Form_Creator
                         imageSource = ImageSource.FromStream(() => pdfViewerControl.ExportAsImage(0));
                     }
                 }
-                catch (Exception)
+                catch (Exception ex)
                 {
-
+                    DebugLog.ManageExceptions(ex);
                 }
 
                 return imageSource;

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Data;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text;
@@ -250,31 +251,31 @@ namespace SOLMEREX.Form_Creator
             {
                 int intResult;
                 if (int.TryParse(strValue, out intResult))
-                    strQuery = string.Format("[{0}] = {1}",strColumn, intResult);
+                    strQuery = string.Format(CultureInfo.InvariantCulture, "[{0}] = {1}",strColumn, intResult);
             }
             else if (tType == typeof(long))
             {
                 long lngResult;
                 if (long.TryParse(strValue, out lngResult))
-                    strQuery = string.Format("[{0}] = {1}", strColumn, lngResult);
+                    strQuery = string.Format(CultureInfo.InvariantCulture, "[{0}] = {1}", strColumn, lngResult);
             }
             else if (tType == typeof(double))
             {
                 double dblResult;
                 if (double.TryParse(strValue, out dblResult))
-                    strQuery = string.Format("[{0}] = {1}", strColumn, dblResult);
+                    strQuery = string.Format(CultureInfo.InvariantCulture, "[{0}] = {1}", strColumn, dblResult);
             }
             else if (tType == typeof(decimal))
             {
                 decimal decResult;
                 if (decimal.TryParse(strValue, out decResult))
-                    strQuery =  string.Format("[{0}] = {1}", strColumn, decResult);
+                    strQuery =  string.Format(CultureInfo.InvariantCulture, "[{0}] = {1}", strColumn, decResult);
             }
             else if (tType == typeof(DateTime))
             {
                 DateTime dtResult;
                 if (DateTime.TryParse(strValue, out dtResult))
-                    strQuery =  string.Format("[{0}] = #{1}#", strColumn, dtResult);
+                    strQuery =  string.Format(CultureInfo.InvariantCulture, "[{0}] = #{1}#", strColumn, dtResult);
             }
             else if (tType == typeof(TimeSpan))
             {
@@ -587,6 +588,7 @@ namespace SOLMEREX.Form_Creator
             catch (Exception ex)
             {
                 DebugLog.ManageExceptions(ex);
+                throw;
             }
         }
 

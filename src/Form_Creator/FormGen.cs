@@ -447,8 +447,8 @@ namespace SOLMEREX.Form_Creator
             try
             {
                 await SaveSignatures();
-                await Insert();
-                await CurrentPage.DisplayAlert("Alert", "Saved!", "Ok");
+                if (await Insert() > 0)
+                    await CurrentPage.DisplayAlert("Alert", "Saved!", "Ok");
                 
             }
             catch (Exception ex)
@@ -467,8 +467,7 @@ namespace SOLMEREX.Form_Creator
             {
                 bool bAccepted = await CurrentPage.DisplayAlert("Remove", "Are you sure you want to remove?", "Yes", "No");
 
-                if (bAccepted == true) {
-                    await DeleteRecord(SelectedItem);
+                if (bAccepted == true && await DeleteRecord(SelectedItem) > 0) {
                     await CurrentPage.DisplayAlert("Alert", "Deleted!", "Ok");
 
                     SelectedItem = null;
@@ -698,7 +697,8 @@ namespace SOLMEREX.Form_Creator
                 IsChecked = false,
                 TabIndex = intTabIndex,
                 IsTabStop = true,
-                Margin = fgAttribute.ComponentMargin
+                Margin = fgAttribute.ComponentMargin,
+                IsEnabled = fgAttribute.Enabled
             };
 
             cbBoolean.SetBinding(SfCheckBox.IsCheckedProperty, bBinding);
@@ -733,6 +733,7 @@ namespace SOLMEREX.Form_Creator
                     IsChecked = false,
                     Margin = fgAttribute.ComponentMargin,
                     IsTabStop = true,
+                    IsEnabled = fgAttribute.Enabled,
                     Text = strLabel
                 };
 
@@ -1329,7 +1330,8 @@ namespace SOLMEREX.Form_Creator
                     {
                         Text = frFile.FileName;
 
-                        await SetFileData(await frFile.OpenReadAsync());
+                        using (Stream sFile = await frFile.OpenReadAsync())
+                            await SetFileData(sFile);
                     }
                 }
                 catch (Exception ex)
@@ -1647,9 +1649,9 @@ namespace SOLMEREX.Form_Creator
                     }
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-
+                ErrorLogging.LogError(nameof(LookUpLists), ex.Message);
             }
             
         }
@@ -1709,7 +1711,7 @@ namespace SOLMEREX.Form_Creator
             }
             catch (Exception ex)
             {
-                CurrentPage.DisplayAlert("Error", ex.Message, "Ok");
+                Application.Current.MainPage.DisplayAlert("Error", ex.Message, "Ok");
             }
         }
 
@@ -2418,8 +2420,9 @@ namespace SOLMEREX.Form_Creator
                         }
                     }
                 }
-                catch (System.Exception)
+                catch (System.Exception ex)
                 {
+                    ErrorLogging.LogError(nameof(Convert), ex.Message);
                 }
 
                 return fsStream;
@@ -2455,9 +2458,11 @@ namespace SOLMEREX.Form_Creator
                         }
                     }
                 }
-                catch (System.Exception)
+                catch (System.Exception ex)
                 {
+                    ErrorLogging.LogError(nameof(Convert), ex.Message);
                 }
+                fsStream.Dispose();
 
                 return fileName;
             }
@@ -2498,8 +2503,9 @@ namespace SOLMEREX.Form_Creator
                         imgImage = ImageSource.FromStream(() => pdfViewerControl.ExportAsImage(0));
                     }
                 }
-                catch (System.Exception)
+                catch (System.Exception ex)
                 {
+                    ErrorLogging.LogError(nameof(Convert), ex.Message);
                 }
 
                 return imgImage;
@@ -2638,7 +2644,7 @@ namespace SOLMEREX.Form_Creator
             public async Task SetImageData() {
                 try
                 {
-                    Stream sStream = await GetImageStreamAsync(SignatureImageFormat.Png);
+                    using Stream sStream = await GetImageStreamAsync(SignatureImageFormat.Png);
 
                     if (sStream == null)
                         ImageData = null;
@@ -2652,8 +2658,9 @@ namespace SOLMEREX.Form_Creator
                     }
 
                 }
-                catch (System.Exception)
+                catch (System.Exception ex)
                 {
+                    ErrorLogging.LogError(nameof(SetImageData), ex.Message);
                 }
             }
         }

@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Data;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using Existco.Xamarin.HardwareBarcode;
@@ -365,6 +366,7 @@ namespace SOLMEREX.Tests
                 Xamarin.Essentials.FilePicker.PickNext(strFile);
                 Control<MultiFilePicker>(gTable, "Report").SendClicked();
                 TestPlatform.WaitUntil(() => Control<MultiFilePicker>(gTable, "Report").Text == "report.pdf", "the picked file");
+                File.Open(strFile, FileMode.Open, FileAccess.ReadWrite, FileShare.None).Dispose();
                 Control<Entry>(gTable, "Site").Text = "https://example.org/lab";
                 dfgForm = SaveToMain(tpPlatform, dfgForm);
 
@@ -481,7 +483,7 @@ namespace SOLMEREX.Tests
                 Assert.Equal(("", 2), (dfgForm.FilterQuery("Smith", "OR"), Records(dfgForm).Count));
                 (string, string, string, int)[] arrSearches = { ("Ok", "true", "[{0}] = 1", 1), ("Units", "5", "[{0}] = 5", 1), ("Units", "five", "", 2),
                     ("Big", "9000000000", "[{0}] = 9000000000", 1), ("Ph", "6.5", "[{0}] = 6.5", 1), ("Cost", "12.5", "[{0}] = 12.5", 1),
-                    ("Taken", "2024-05-06 07:08:09", "[{0}] = #" + new DateTime(2024, 5, 6, 7, 8, 9) + "#", 1), ("Name", "o'b", "[{0}] like '%o''b%'", 1),
+                    ("Taken", "2024-05-06 07:08:09", "[{0}] = #05/06/2024 07:08:09#", 1), ("Name", "o'b", "[{0}] like '%o''b%'", 1),
                     ("Name", "50%", "[{0}] like '%50[%]%'", 0), ("ID", gFirst.ToString(), "[{0}] = '" + gFirst + "'", 1) };
                 foreach ((string strLabel, string strText, string strQuery, int intCount) in arrSearches)
                 {
@@ -491,6 +493,24 @@ namespace SOLMEREX.Tests
                     Assert.Equal((string.Format(strQuery, strColumn), intCount), (dfgForm.FilterQuery(strText, "OR"), Records(dfgForm).Count));
                 }
                 Assert.Equal("[At] = '01:02:03'", dfgForm.QueryGenerator("At", typeof(TimeSpan), "1:2:3"));
+
+                // on a device that writes 6,5 and 06.05.2024 the filter still holds what the grid reads
+                CultureInfo ciDevice = CultureInfo.CurrentCulture;
+                CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+                try
+                {
+                    foreach ((string strLabel, string strText, string strQuery) in new[] { ("Ph", "6,5", "[{0}] = 6.5"), ("Cost", "12,5", "[{0}] = 12.5"),
+                        ("Taken", "06.05.2024 07:08:09", "[{0}] = #05/06/2024 07:08:09#") })
+                    {
+                        dfgForm.FilterColumns.SendSuggestionSelected(dicFields[strLabel].ToString());
+                        dfgForm.SearchTextField.Text = strText;
+                        Assert.Equal((string.Format(strQuery, dicFields[strLabel]), 1), (dfgForm.FilterQuery(strText, "OR"), Records(dfgForm).Count));
+                    }
+                }
+                finally
+                {
+                    CultureInfo.CurrentCulture = ciDevice;
+                }
             }
         }
     }

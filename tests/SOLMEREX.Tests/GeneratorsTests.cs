@@ -47,6 +47,8 @@ namespace SOLMEREX.Tests
 
             fgCook.SetUpListView(null);
             Assert.NotSame(fgCook.ListView.ItemTemplate.CreateContent(), fgCook.ListView.ItemTemplate.CreateContent());
+            string strChart = (string)new FormGen.ByteToUriConverter().Convert(new byte[] { 37, 80, 68, 70 }, typeof(string), null, null);
+            Assert.Equal(new byte[] { 37, 80, 68, 70 }, File.ReadAllBytes(strChart));
 
             FormGen fgTimes = new FormGen(new TimeRecording(), strDatabase);
             fgTimes.SetUpDataGridView(null);
