@@ -52,7 +52,7 @@ namespace SOLMEREX.Models
         [FormGenerator(ComponentTypeEnum.DateTime, "CCP @ 12C", 12), ListGenerator("CCP @ 12C", ListItemTypeEnum.Date, false)]
         public DateTime CCP_12C { get; set; } = DateTime.Now;
 
-        [FormGenerator(ComponentTypeEnum.PDFFilePicker, "Data Logger Chart", 12), ListGenerator("Data Logger Chart", ListItemTypeEnum.Date, false)]
+        [FormGenerator(ComponentTypeEnum.PDFFilePicker, "Data Logger Chart", 12), ListGenerator("Data Logger Chart", ListItemTypeEnum.PDF, false)]
         public byte[] DataLoggerChart { get; set; }
 
         [FormGenerator(ComponentTypeEnum.AutoCompleteList, "Operator Packing", 13), ListGenerator("Operator Packing", ListItemTypeEnum.Label, false), LookUpList(typeof(Operator), "Operator", "fldOperatorName")]

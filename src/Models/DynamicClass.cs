@@ -41,8 +41,13 @@ namespace SOLMEREX.Models
         // gets a given property's value
         public override bool TryGetMember(GetMemberBinder binder, out object result)
         {
-            result = _fields[binder.Name].Value;
-            return true;
+            if (_fields.ContainsKey(binder.Name))
+            {
+                result = _fields[binder.Name].Value;
+                return true;
+            }
+            result = null;
+            return false;
         }
 
         // gets a given property's Attibute

@@ -139,7 +139,8 @@ namespace SOLMEREX.Models
                     IsChecked = false,
                     TabIndex = intTabIndex,
                     IsTabStop = true,
-                    Margin = QuestionMargin
+                    Margin = QuestionMargin,
+                    IsEnabled = Enabled
                 };
                 chkCheckBox.StateChanged += ChkCheckBox_StateChanged;
 
@@ -677,12 +678,12 @@ namespace SOLMEREX.Models
         public void GenerateFromClasses(List<Type> lstClassType)
         {
             ObservableCollection<Group> lstGroup = new ObservableCollection<Group>();
-            ObservableCollection<Question> lstQuestions = new ObservableCollection<Question>();
 
             string strProcName = "";
 
             foreach (Type objType in lstClassType)
             {
+                ObservableCollection<Question> lstQuestions = new ObservableCollection<Question>();
                 var objPropInfos = objType.GetProperties();
 
                 foreach (var objPropInfo in objPropInfos)
@@ -694,13 +695,13 @@ namespace SOLMEREX.Models
                     TableName = objType.Name,
                     Questions = lstQuestions
                 });
-
-                ProcedureList.Add(new Procedure()
-                {
-                    ProcedureName = strProcName,
-                    Groups = lstGroup
-                });
             }
+
+            ProcedureList.Add(new Procedure()
+            {
+                ProcedureName = strProcName,
+                Groups = lstGroup
+            });
 
             SetUpForm();
         }

@@ -69,16 +69,24 @@ namespace SOLMEREX.Tests
         }
 
         [Fact]
-        public void QuestionGenShowsStoredAnswersAndBuildsAFormWithNoGroups()
+        public void QuestionGenShowsStoredAnswersAndBuildsItsForms()
         {
             QuestionGen.Question qWho = new QuestionGen.Question { QuestionTypeName = QuestionGen.QuestionTypeEnum.AutoCompleteList, QuestionAnswer = "Bob" };
             Assert.Equal("Bob", ((Grid)qWho.CreateComponent(0).View).Children.OfType<SfAutoComplete>().Single().Text);
+            QuestionGen.Question qDone = new QuestionGen.Question { QuestionTypeName = QuestionGen.QuestionTypeEnum.Boolean, Enabled = false };
+            ((Grid)qDone.CreateComponent(0).View).Children.OfType<SfCheckBox>().Single().SendClicked();
+            Assert.Equal(false, qDone.QuestionAnswer);
 
             QuestionGen qgEmpty = new QuestionGen("Audit");
             qgEmpty.ProcedureList.Add(new QuestionGen.Procedure());
             qgEmpty.SetUpForm();
             Assert.Same(qgEmpty.Table, ((Grid)((ScrollView)qgEmpty.MiddleContentView.Content).Content).Children.Single());
             Assert.NotNull(qgEmpty.BottomContentView.Content);
+
+            QuestionGen qgModels = new QuestionGen("Audits", new List<Type> { typeof(Cook), typeof(Machinery) });
+            List<QuestionGen.Group> lstGroups = qgModels.ProcedureList.Single().Groups.ToList();
+            Assert.Equal(new[] { "Cook", "Machinery" }, lstGroups.Select(g => g.GroupName));
+            Assert.NotSame(lstGroups[0].Questions, lstGroups[1].Questions);
         }
 
         [Fact]
@@ -90,6 +98,7 @@ namespace SOLMEREX.Tests
             dcRecord.Value = "text";
             Assert.Equal((null, "text"), ((string)dcRecord.Note, (object)dcRecord.Value));
             Assert.Throws<Exception>(() => dcRecord.Note = 5);
+            Assert.Throws<Microsoft.CSharp.RuntimeBinder.RuntimeBinderException>(() => dcRecord.Missing);
 
             DataTable dtOperators = new DataTable();
             dtOperators.Columns.Add(nameof(Operator.fldOperatorCode), typeof(int));
