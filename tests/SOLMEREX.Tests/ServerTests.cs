@@ -227,7 +227,14 @@ namespace SOLMEREX.Tests
 
                 tpPlatform.CurrentPage.ToolbarItems.Single(t => t.Text == "Sync Data").Activate();
                 UploadDataPageModel udpmUpload = tpPlatform.PageModel<UploadDataPageModel>();
-                tpPlatform.CurrentPage.FindByName<StackLayout>("ControlContainer").Children.OfType<Button>().Single(b => b.Text == "Sync Data").Command.Execute(null);
+                System.Windows.Input.ICommand cmdSync = tpPlatform.CurrentPage.FindByName<StackLayout>("ControlContainer").Children.OfType<Button>().Single(b => b.Text == "Sync Data").Command;
+                // a run that fails (the server's files table away for a while), then one that succeeds
+                tsServer.Execute("ALTER TABLE FormGenResultFiles RENAME TO FormGenResultFilesAway");
+                cmdSync.Execute(null);
+                TestPlatform.WaitUntil(() => udpmUpload.UploadFinished, "Sync Data");
+                Assert.Equal("Sync Data Completed! (Errors have occured, scroll down for information!)", udpmUpload.UploadStatus);
+                tsServer.Execute("ALTER TABLE FormGenResultFilesAway RENAME TO FormGenResultFiles");
+                cmdSync.Execute(null);
                 TestPlatform.WaitUntil(() => udpmUpload.UploadFinished, "Sync Data");
                 Assert.Equal("Sync Data Completed!", udpmUpload.UploadStatus);
                 Assert.Equal("", udpmUpload.UploadResult);

@@ -18,11 +18,12 @@ namespace SOLMEREX.Helpers
         public async void Start()
         {
             IsRunning = true;
+            CancellationToken ctToken = cancellation.Token;
 
             await Task.Run(async () =>
             {
 
-                while (IsRunning)
+                while (IsRunning && !ctToken.IsCancellationRequested)
                 {
                     try
                     {
@@ -34,15 +35,16 @@ namespace SOLMEREX.Helpers
                         DateTime end = DateTime.Now;
                         TimeSpan syncDuration = end - start;
 
-                        TimeSpan delay = (cancellation.IsCancellationRequested ? TimeSpan.Zero : SessionDuration) - syncDuration;
+                        TimeSpan delay = (ctToken.IsCancellationRequested ? TimeSpan.Zero : SessionDuration) - syncDuration;
                         if (delay < TimeSpan.Zero)
                             delay = TimeSpan.Zero;
 
-                        await Task.Delay(delay, cancellation.Token);
+                        await Task.Delay(delay, ctToken);
                     }
                     catch (TaskCanceledException)
                     {
-                        IsRunning = false;
+                        if (ctToken == cancellation.Token)
+                            IsRunning = false;
                     }
                 }
 

@@ -68,6 +68,7 @@ namespace SOLMEREX.Views.Settings
             {
                 UploadFinished = false;
                 UploadResult = "";
+                blnHasErrorOcurred = false;
 
                 bool blnIsServerConnected = SQLServer.TestConnection(AppSettings.SQLConnectionString, false);
 
